@@ -9,7 +9,7 @@ using Oracle.DataAccess.Client;
 
 namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 {
-    public class SystemModuleDAL
+    public partial class SystemModuleDAL
     {
         /// <summary>
         /// Assigns or removes goods on production procedures inside one transaction. The Type,

@@ -5,7 +5,6 @@ using System.Text;
 
 using Brisalin.IBOSS.PRD.Basics.DataAccess;
 using Brisalin.IBOSS.PRD.Basics.Library;
-using Brisalin.IBOSS.PRD.Basics.Utilities;
 
 using Brisalin.IBOSS.PRD.Service.DataModels;
 using Brisalin.IBOSS.PRD.WCF.DataModels;

@@ -2,12 +2,9 @@ using System;
 using System.Data;
 using Brisalin.IBOSS.PRD.Basics.DataAccess;
 using Brisalin.IBOSS.PRD.Basics.Library;
-using Brisalin.IBOSS.PRD.Basics.Utilities;
 using Brisalin.IBOSS.PRD.WCF.DataModels;
 using Oracle.DataAccess.Client;
 using Brisalin.IBOSS.PRD.Service.DataModels;
-using Brisalin.IBOSS.PRD.Basics.BaseResources;
-using Brisalin.IBOSS.PRD.Service.Library;
 
 namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 {
@@ -32,7 +29,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 return iRet;
             }
 
-            IDBTransaction iDbTrans = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleSvr, DataManager.ConnectionString);
+            IDBTransaction iDbTrans = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
                 // Every step below runs in one transaction, so a failed path refresh also undoes
@@ -304,7 +301,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 return iRet;
             }
 
-            IDBTransaction iDbTrans = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleSvr, DataManager.ConnectionString);
+            IDBTransaction iDbTrans = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             // The connection is opened before try, so a connect failure is not covered by the
             // finally rollback.
             iDbTrans.Connect();
@@ -450,7 +447,7 @@ select :newuserid, purviewid, purviewtype, :createuserid from tp_mst_userpurview
         {
             // Applies the DataTable's pending changes by row state. Unchanged rows are skipped,
             // and the return value is the total number of rows affected.
-            IDBTransaction iDbTrans = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleSvr, DataManager.ConnectionString);
+            IDBTransaction iDbTrans = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
                 iDbTrans.Connect();
@@ -540,7 +537,7 @@ select :newuserid, purviewid, purviewtype, :createuserid from tp_mst_userpurview
                 return iRet;
             }
 
-            IDBTransaction iDbTrans = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleSvr, DataManager.ConnectionString);
+            IDBTransaction iDbTrans = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             iDbTrans.Connect();
             try
             {
@@ -664,7 +661,7 @@ select :newuserid, purviewid, purviewtype, :createuserid from tp_mst_userpurview
             // gives 0.
             int iRet = 0;
 
-            IDBTransaction iDbTrans = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleSvr, DataManager.ConnectionString);
+            IDBTransaction iDbTrans = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             iDbTrans.Connect();
             try
             {

@@ -10,7 +10,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
     /// <summary>
     /// 系统模块数据访问类
     /// </summary>
-    public class SystemModuleDAL
+    public partial class SystemModuleDAL
     {
         /// <summary>
         /// 保存账套数据信息

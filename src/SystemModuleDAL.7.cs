@@ -5,10 +5,7 @@ using System.Data;
 using System.Data.Common;
 
 using Brisalin.IBOSS.PRD.Basics.BaseResources.Constant;
-using Brisalin.IBOSS.PRD.Basics.BaseResources.BaseClass;
-using Brisalin.IBOSS.PRD.Basics.BaseResources.ConstDefinition;
 using Brisalin.IBOSS.PRD.Basics.Library;
-using Brisalin.IBOSS.PRD.Basics.Utilities;
 using Brisalin.IBOSS.PRD.Basics.DataAccess;
 using Brisalin.IBOSS.PRD.WCF.DataModels;
 using Brisalin.IBOSS.PRD.Service.DataModels;

@@ -4,7 +4,6 @@ using System.Data;
 using Oracle.DataAccess.Client;
 using Brisalin.IBOSS.PRD.Service.DataModels;
 using Brisalin.IBOSS.PRD.Basics.DataAccess;
-using Brisalin.IBOSS.PRD.Service.Utilities.ExceptionManager;
 
 namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 {
@@ -20,7 +19,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         {
             // The transaction object is created before the try block so that the catch and finally
             // blocks can always inspect and close it.
-            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
                 if (datatLogoData == null || datatLogoData.Rows.Count < 0)
@@ -178,7 +177,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// <returns>1：编码重复；2：成功；3：没有要更新的数据</returns>
         public static Int32 SaveDefectFineData(DataTable dataDefectFineData, SUserInfo sUserInfo)
         {
-            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
                 if (dataDefectFineData == null || dataDefectFineData.Rows.Count < 0)
@@ -324,7 +323,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// <returns>1：编码重复；2：成功；3：没有要更新的数据</returns>
         public static Int32 SaveDefectDeduction(DataTable dataDefectDeduction, SUserInfo sUserInfo)
         {
-            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
                 if (dataDefectDeduction == null || dataDefectDeduction.Rows.Count < 0)
@@ -471,7 +470,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         {
             // The transaction object is created before the try block so that the catch and finally
             // blocks can always reach it.
-            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
                 // The return value is the number of relation rows deleted by the two clearing

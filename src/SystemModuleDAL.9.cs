@@ -4,16 +4,9 @@ using System;
 using System.Data;
 using System.Data.OleDb;
 using System.Text;
-using Brisalin.IBOSS.PRD.Library;
 using Brisalin.IBOSS.PRD.Basics.DataAccess;
-using Brisalin.IBOSS.PRD.Basics.Utilities;
-using Brisalin.IBOSS.PRD.Service.BaseDataObject;
-using Brisalin.IBOSS.PRD.Service.BaseResources;
 using Brisalin.IBOSS.PRD.Service.DataModels;
-using Brisalin.IBOSS.PRD.Service.Security.SecurityManage;
 using Brisalin.IBOSS.PRD.WCF.DataModels;
-using Brisalin.IBOSS.PRD.Service.BaseDataAccess;
-using Brisalin.IBOSS.PRD.Basics.Resources;
 using Oracle.DataAccess.Client;
 
 #endregion 使用到的命名空间
@@ -25,7 +18,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
     /// <summary>
     /// 电芯缺陷配置(组件缺陷配置)表
     /// </summary>
-    public class SystemModuleDAL
+    public partial class SystemModuleDAL
     {
         /// <summary>
         /// 电芯缺陷配置(组件缺陷配置)表

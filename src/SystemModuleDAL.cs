@@ -4,14 +4,14 @@ using Oracle.DataAccess.Client;
 
 using Brisalin.IBOSS.PRD.Service.DataModels;
 using Brisalin.IBOSS.PRD.Basics.DataAccess;
-using Brisalin.IBOSS.PRD.Basics.BaseResources;
+using Constant = Brisalin.IBOSS.PRD.Basics.BaseResources.Constant;
 
 namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 {
     /// <summary>
     /// Save关于系统设定的数据表
     /// </summary>
-    public class SystemModuleDAL
+    public partial class SystemModuleDAL
     {
         /// <summary>
         /// 保存Kiln数据
@@ -22,7 +22,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         public static int SaveKilnData(SUserInfo sUserInfo, DataTable datatKilnData)
         {
             //事务接口
-            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             // Return codes for every save method here: 3 when the table is null or has no rows, 1
             // when a check fails and nothing is written, and 2 when all rows were written and
             // committed.
@@ -197,7 +197,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         public static int SaveKilnCarData(SUserInfo sUserInfo, DataTable datatKilnCarData)
         {
             //事务接口
-            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
                 // Same return codes as SaveKilnData: 3 for empty input, 1 for a duplicate code, 2
@@ -343,7 +343,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         public static int SaveDictionaryData(SUserInfo sUserInfo, DataTable dataDictionaryData)
         {
             //事务接口
-            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
                 // Dictionary entries have no uniqueness pass. Every row with a matching state is
@@ -442,7 +442,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         {
             // The parameter order here is (table, user), the reverse of SaveKilnData and
             // SaveKilnCarData.
-            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
                 // Same return codes: 3 for empty input, 1 when a stored timestamp differs from the
@@ -537,7 +537,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         public static int SavetJobsData(DataTable datatJobsData, SUserInfo sUserInfo)
         {
             //事务接口
-            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
                 // Same return codes: 3 for empty input, 1 for a duplicate JobsCode, 2 for success.

@@ -1,7 +1,6 @@
 using Brisalin.IBOSS.PRD.Basics.DataAccess;
 using Brisalin.IBOSS.PRD.Service.DataModels;
 using Brisalin.IBOSS.PRD.WCF.DataModels;
-using Brisalin.IBOSS.PRD.Basics.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,13 +10,13 @@ using System.Data;
 
 namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 {
-	public class SystemModuleLogic
+	public partial class SystemModuleLogic
 	{
 		public static DataSet GetWorker(SUserInfo sUserInfo)
 		{
 			// Each read opens its own connection and closes it in finally, even when the procedure
 			// throws.
-			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDB, DataManager.ConnectionString);
+			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 			try
 			{
 				idb.Open();
@@ -44,7 +43,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 
 		public static DataSet GetJobs(SUserInfo sUserInfo)
 		{
-			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDB, DataManager.ConnectionString);
+			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 			try
 			{
 				idb.Open();
@@ -68,7 +67,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 
 		public static DataSet GetDefect(SUserInfo sUserInfo)
 		{
-			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDB, DataManager.ConnectionString);
+			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 			try
 			{
 				idb.Open();
@@ -95,7 +94,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 		/// </summary>
 		public static DataSet GetImageByGoodsId(SUserInfo sUserInfo,int goodsId)
 		{
-			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDB, DataManager.ConnectionString);
+			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 			try
 			{
 				idb.Open();
@@ -124,7 +123,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 		/// </summary>
 		public static int AddAttachment(List<GoodsAttachmentEntity> AttList,int mainId,SUserInfo userInfo)
 		{
-			IDBTransaction idbOpt = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDB,DataManager.ConnectionString);
+			IDBTransaction idbOpt = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle,DataManager.ConnectionString);
 			try
 			{
 				idbOpt.Connect();
@@ -201,7 +200,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 		/// </summary>
 		public static int UpdateAttachment(List<GoodsAttachmentEntity> AttList,int mainId,SUserInfo userInfo)
 		{
-			IDBTransaction idbOpt = ClsDbFactory.CreateDBTransaction(DataBaseType.OracleDB,DataManager.ConnectionString);
+			IDBTransaction idbOpt = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle,DataManager.ConnectionString);
 			try
 			{
 				idbOpt.Connect();
@@ -294,7 +293,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 
 		public static DataSet GetAttachmentByGoodsId(int goodsId)
 		{
-			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDB, DataManager.ConnectionString);
+			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 			try
 			{
 				idb.Open();
@@ -327,7 +326,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 		/// </summary>
 		public static DataSet GetDefectPosition(DefectPositionEntity dpEntity, SUserInfo userInfo)
 		{
-			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDB, DataManager.ConnectionString);
+			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 			try
 			{
 				idb.Open();
@@ -359,7 +358,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 		/// </summary>
 		public static DataSet getGoodsDefectPositionByGoodsId(int GoodsId)
 		{
-			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDB, DataManager.ConnectionString);
+			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 			try
 			{
 				idb.Open();
@@ -419,7 +418,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 
 		public static DataSet GetGMouldType(SUserInfo userInfo)
 		{
-			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDB, DataManager.ConnectionString);
+			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 			try
 			{
 				idb.Open();
@@ -445,7 +444,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 
 		public static DataSet GetGoodsLevel(int type,SUserInfo userInfo)
 		{
-			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDB, DataManager.ConnectionString);
+			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 			try
 			{
 				idb.Open();
@@ -484,7 +483,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 		/// </summary>
 		public static DataSet GetAuditStatus()
 		{
-			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDB, DataManager.ConnectionString);
+			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 			try
 			{
 				idb.Open();
@@ -506,7 +505,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 
 		public static DataSet GetProdureList(SearchProductionLineEntity productionLineEntity,SUserInfo sUserInfo)
 		{
-			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDB, DataManager.ConnectionString);
+			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 			try
 			{
 				idb.Open();
@@ -537,7 +536,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 		/// </summary>
 		public static DataSet GetJobsPriceType()
 		{
-			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.OracleDB, DataManager.ConnectionString);
+			IDBConnection idb = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 			try
 			{
 				idb.Open();

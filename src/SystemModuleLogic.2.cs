@@ -9,7 +9,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
     /// <summary>
     /// 系统管理类
     /// </summary>
-    public class SystemModuleLogic
+    public partial class SystemModuleLogic
     {
         #region 获取流程类型
         /// <summary>

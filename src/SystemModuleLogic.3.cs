@@ -7,9 +7,7 @@ using Oracle.DataAccess.Client;
 
 using Brisalin.IBOSS.PRD.Basics.DataAccess;
 
-using Brisalin.IBOSS.PRD.Service.BaseResources;
 using DataModelsType = Brisalin.IBOSS.PRD.Service.DataModels;
-using WCFDataModels = Brisalin.IBOSS.PRD.Service.WCF.DataModels;
 namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 {
     /// <summary>
@@ -24,7 +22,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 {
 // The connection is created before the try so the catch block below can still reach it and close
 // it.
-IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
 // Rows are ordered by KilnCarNum first and KilnCarCode second, so cars sharing a number come out
@@ -51,7 +49,7 @@ throw ex;
 try
 {
 // The inner try closes the connection on failure. The outer catch only rethrows.
-IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
 // The pValue argument is not read. Goods levels are returned for the account whether their
@@ -78,7 +76,7 @@ throw ex;
         /// </summary>
         public static DataSet GetGoodsLevelDataById(int? GoodsLevelTypeID, int? GoodsLevelID, DataModels.SUserInfo sUserInfo)
 {
-IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
 conn.Open();
@@ -123,7 +121,7 @@ throw ex;
 {
 try
 {
-IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
 string TrySql = string.Empty;
@@ -163,7 +161,7 @@ throw ex;
 
 public static DataSet GetAllDataDictionaryInfo(DataModels.SUserInfo sUserInfo)
 {
-IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
 // Entries are grouped by DictionaryType and then sorted by DisplayNo within each type.
@@ -190,7 +188,7 @@ throw ex;
 DataSet ds = new DataSet();
 try
 {
-IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
 // Only classes with PROGRAMTYPE '1' are read. This query takes no account filter, so every account
@@ -232,7 +230,7 @@ throw ex;
         /// </summary>
         public static DataSet GetSystemData(DataModels.SUserInfo sUserInfo)
 {
-IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
 string TrySql = "Select SettingCode,SettingName,CategoryName,SettingValue,SettingDefaultValues,AccountID,Remarks,Tooltip,EditFlag,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_SystemSetting where  AccountID = :AccountID"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
@@ -253,7 +251,7 @@ throw ex;
         /// </summary>
         public static DataSet GetSystemSettingDataByCode(string settingcode, DataModels.SUserInfo sUserInfo)
 {
-IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
 // A code that does not exist for the account gives an empty table, not an error.
@@ -346,7 +344,7 @@ switch (settingType)
         /// </summary>
         public static DataSet GetJobsData(byte pValue, DataModels.SUserInfo sUserInfo)
 {
-IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
 string TrySql = string.Empty;
@@ -380,7 +378,7 @@ throw ex;
 
 public static DataSet GetAllJobsInfo(DataModels.SUserInfo sUserInfo)
 {
-IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
 // Unlike GetJobsData, this query has no Sel column and never filters by ValueFlag.
@@ -401,7 +399,7 @@ throw ex;
         /// </summary>
         public static DataSet GetPostData(byte pValue, DataModels.SUserInfo sUserInfo)
 {
-IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
 string TrySql = string.Empty;
@@ -434,7 +432,7 @@ throw ex;
 
 public static DataSet GetAllPostInfo(DataModels.SUserInfo sUserInfo)
 {
-IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
 string TrySql = "Select PostID,PostCode,PostName,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_Post where AccountID = :AccountID"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
@@ -454,7 +452,7 @@ throw ex;
         /// </summary>
         public static DataSet GetDefectData(byte pValue, DataModels.SUserInfo sUserInfo)
 {
-IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
 string TrySql = string.Empty;
@@ -489,7 +487,7 @@ throw ex;
 
 public static DataSet GetAllDefectInfo(DataModels.SUserInfo sUserInfo)
 {
-IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
 // This query reads TP_MST_Defect alone. It returns DefectTypeID and displayno but not the type
@@ -512,7 +510,7 @@ throw ex;
         /// </summary>
         public static DataSet GetGMouldTypeData(byte pValue, DataModels.SUserInfo sUserInfo)
 {
-IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
 string TrySql = string.Empty;
@@ -545,7 +543,7 @@ throw ex;
 
 public static DataSet GetAllGMouldTypeInfo(DataModels.SUserInfo sUserInfo)
 {
-IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
 // This returns the same columns as GetGMouldTypeData with pValue 1, for the account of the given

@@ -5,7 +5,6 @@ using Oracle.DataAccess.Client;
 using Brisalin.IBOSS.PRD.Basics.DataAccess;
 using Brisalin.IBOSS.PRD.Service.DataModels;
 using Brisalin.IBOSS.PRD.WCF.DataModels;
-using Brisalin.IBOSS.PRD.Library.Utilities;
 
 namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 {
@@ -13,7 +12,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
     /// Static, stateless query helpers. Each method opens its own Oracle connection and closes it
     /// on success. On failure it closes it before rethrowing.
     /// </summary>
-    public class SystemModuleLogic
+    public partial class SystemModuleLogic
     {
         /// <summary>功能项权限
         /// </summary>

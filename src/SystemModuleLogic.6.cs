@@ -15,7 +15,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
     /// transfer schedules and barcode print layouts. Every method opens its own connection and
     /// closes it again on success and on failure.
     /// </summary>
-    public class SystemModuleLogic
+    public partial class SystemModuleLogic
     {
         /// <summary>
         /// Lists the defect positions of the caller's account, ordered by display number.

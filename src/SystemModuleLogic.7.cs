@@ -14,7 +14,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
     /// Service operations for barcode print layouts, barcode print data and logs, and worker
     /// groups. Each call opens its own connection or transaction and closes it before returning.
     /// </summary>
-    public class SystemModuleLogic
+    public partial class SystemModuleLogic
     {
         /// <summary>
         /// Saves a layout's design (blob, width, height) and rewrites its item list. Table 0 row 0

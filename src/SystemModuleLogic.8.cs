@@ -2,7 +2,6 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 {
     using Brisalin.IBOSS.PRD.Basics.BaseResources.Constant;
     using Brisalin.IBOSS.PRD.Basics.DataAccess;
-    using Brisalin.IBOSS.PRD.Library.Global;
     using Brisalin.IBOSS.PRD.Service.DataModels;
     using Brisalin.IBOSS.PRD.WCF.DataModels;
     using Oracle.DataAccess.Client;

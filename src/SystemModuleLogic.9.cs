@@ -23,7 +23,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// </summary>
         public static ServiceResultEntity SaveMouldMaterialSuppliers(ClientRequestEntity cre, SUserInfo sUserInfo)
         {
-            IDBTransaction tran = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction tran = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
                 string strSql;
@@ -155,7 +155,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// </summary>
         public static ServiceResultEntity GetMST040101(ClientRequestEntity cre, SUserInfo sUserInfo)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
                 ServiceResultEntity result = new ServiceResultEntity();
@@ -191,7 +191,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// </summary>
         public static ServiceResultEntity SetMST040101(ClientRequestEntity cre, SUserInfo sUserInfo)
         {
-            IDBTransaction tran = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction tran = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
                 ServiceResultEntity result = new ServiceResultEntity();
@@ -277,7 +277,7 @@ end;";
         /// </summary>
         public static ServiceResultEntity GetSYS0211(ClientRequestEntity cre, SUserInfo sUserInfo)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
                 ServiceResultEntity result = new ServiceResultEntity();
@@ -318,7 +318,7 @@ end;";
         #region 模具标签打印模板 Start
         public static ServiceResultEntity GetMouldLablePrintLayoutList(ClientRequestEntity cre, SUserInfo sUserInfo)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 
             try
             {
@@ -380,7 +380,7 @@ end;";
 
         public static ServiceResultEntity IsExistMouldLablePrintLayout(ClientRequestEntity cre, SUserInfo sUserInfo)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 
             try
             {
@@ -428,7 +428,7 @@ end;";
         public static ServiceResultEntity GetMouldLablePrintItem(ClientRequestEntity cre, SUserInfo sUserInfo)
         {
 
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 
             try
             {
@@ -466,7 +466,7 @@ end;";
 
         public static ServiceResultEntity GetMouldLablePrintLayout(ClientRequestEntity cre, SUserInfo sUserInfo)
         {
-            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 
             try
             {
@@ -538,7 +538,7 @@ end;";
 
         public static ServiceResultEntity SaveAddMouldLablePrintLayoutData(ClientRequestEntity cre, SUserInfo sUserInfo)
         {
-            IDBTransaction tran = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction tran = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
                 tran.Connect();

@@ -20,7 +20,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         {
             LoginResultEntity resultEntity = new LoginResultEntity();
 
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 
             try
             {
@@ -79,7 +79,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// </summary>
         public static DataSet SearchUserData(SUserEntity requestEntity, SUserInfo sUserInfo)
         {
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 
             try
             {
@@ -129,7 +129,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// </summary>
         public static DataSet IsExistsUserCode(string UserCode, SUserInfo sUserInfo)
         {
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 
             try
             {
@@ -169,7 +169,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// </summary>
         public static DataSet IsExistWorkCode(string ProductionWorkCode, SUserInfo sUserInfo)
         {
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 
             try
             {
@@ -284,7 +284,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// </summary>
         public static DataSet GetJobByUserId(int UserId)
         {
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 
             try
             {
@@ -332,7 +332,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// </summary>
         public static DataSet GetUserStaffByUserId(int UserId)
         {
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 
             try
             {
@@ -392,7 +392,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// </summary>
         public static DataSet GetStaffByUserId(int UserId)
         {
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 
             try
             {
@@ -436,7 +436,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// </summary>
         public static DataSet GetAccountInfo(bool pValue)
         {
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 
             try
             {
@@ -482,7 +482,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// </summary>
         public static DataSet GetAllAccountInfo()
         {
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 
             try
             {
@@ -514,7 +514,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// </summary>
         public static DataSet GetUserIsWorker(SUserEntity requestEntity, SUserInfo sUserInfo)
         {
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 
             try
             {
@@ -551,7 +551,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// </summary>
         public static DataSet GetUserPurview(int PurviewType, int UserID)
         {
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 
             try
             {
@@ -589,7 +589,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// </summary>
         public static DataSet GetAllJobsByUserID(int UserID,SUserInfo sUserInfo)
         {
-            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 
             try
             {
