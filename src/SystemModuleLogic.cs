@@ -361,7 +361,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                            "    ON S.JOBS = SJ.JOBSID\n" +
                            " INNER JOIN TP_SYS_STAFFSTATUS SS\n" +
                            "    ON S.STAFFSTATUS = SS.STAFFSTATUSID\n" +
-                           " WHERE USERID = :USERID");
+                           " WHERE USF.USERID = :USERID");
 
                 IDataParameter[] parameters = new OracleParameter[] 
                 {

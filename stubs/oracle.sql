@@ -5,7 +5,11 @@ DO $$ BEGIN EXECUTE format('ALTER DATABASE %I SET search_path = "$user", public,
 SET search_path = "$user", public, oracle;
 
 -- Oracle's decode and to_char over values whose type comes from their use (an untyped parameter,
--- a text column): orafce's forms need a known type.
+-- a text column) or whose number types differ (COUNT against 1): orafce's forms need one known type.
+ALTER EXTENSION orafce DROP FUNCTION oracle.decode(anyelement, anyelement, text, text);
+DROP FUNCTION oracle.decode(anyelement, anyelement, text, text);
+CREATE FUNCTION decode(expr anycompatible, search anycompatible, result text, otherwise text) RETURNS text
+LANGUAGE sql IMMUTABLE AS $$ SELECT CASE WHEN expr IS NOT DISTINCT FROM search THEN result ELSE otherwise END $$;
 CREATE FUNCTION decode(expr text, search text, result integer, otherwise integer) RETURNS integer
 LANGUAGE sql IMMUTABLE AS $$ SELECT CASE WHEN expr IS NOT DISTINCT FROM search THEN result ELSE otherwise END $$;
 CREATE FUNCTION to_char(value text) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT value $$;
@@ -52,3 +56,8 @@ BEGIN
         EXECUTE v_action;
     END IF;
 END $$;
+
+-- Oracle converts text to the number or date a column holds when it is stored there.
+CREATE CAST (text AS integer) WITH INOUT AS ASSIGNMENT;
+CREATE CAST (text AS numeric) WITH INOUT AS ASSIGNMENT;
+CREATE CAST (text AS timestamp) WITH INOUT AS ASSIGNMENT;

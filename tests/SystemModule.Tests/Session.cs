@@ -27,6 +27,17 @@ namespace SystemModule.Tests
             return new SUserInfo { AccountID = (int)row["accountid"], AccountCode = (string)row["accountcode"], UserID = (int)row["userid"] };
         }
 
+        /// <summary>A new row of the table with the given column, value pairs.</summary>
+        public static DataRow NewRow(DataTable table, params object[] values)
+        {
+            DataRow row = table.NewRow();
+            for (int i = 0; i < values.Length; i += 2)
+            {
+                row[(string)values[i]] = values[i + 1];
+            }
+            return row;
+        }
+
         public static DataTable Query(string sql)
         {
             IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);

@@ -7,7 +7,7 @@ namespace SystemModule.Tests
     public class SignInTests
     {
         [Fact]
-        public void FirstUserSignsInAndGetsItsRows()
+        public void FirstUserSignsInRefreshesItsSessionAndListsAccounts()
         {
             DataSet ds = Session.SignIn("admin", Session.AdminPassword);
 
@@ -18,6 +18,25 @@ namespace SystemModule.Tests
             Assert.Equal(2, ds.Tables[2].Rows.Count);
             Assert.Equal(13, ds.Tables[3].Rows.Count);
             Assert.NotEmpty(ds.Tables[4].Rows);
+
+            string key = Session.Scalar("select sessionkey from tp_mst_userlogin where userid = 1");
+            Session.SignIn("admin", Session.AdminPassword);
+            Assert.NotEqual(key, Session.Scalar("select sessionkey from tp_mst_userlogin where userid = 1"));
+
+            Assert.Equal("SYS", SystemModuleLogic.GetAccountInfo(false).Tables[0].Rows[0]["accountcode"]);
+            Assert.Empty(SystemModuleLogic.GetAccountInfo(true).Tables[0].Select("accountcode = 'SYS'"));
+            Assert.NotEmpty(SystemModuleLogic.GetAllAccountInfo().Tables[0].Select("accountcode = 'SYS'"));
+            Assert.False(string.IsNullOrEmpty(SystemModuleLogic.GetServerPath()));
+        }
+
+        [Fact]
+        public void AWrongPasswordOrAccountGetsNoSession()
+        {
+            DataSet ds = Session.SignIn("admin", "wrong");
+            Assert.Equal(5, ds.Tables.Count);
+            Assert.Empty(ds.Tables[0].Rows);
+            Assert.Empty(ds.Tables[2].Rows);
+            Assert.Empty(Session.SignIn("admin", Session.AdminPassword, "NOSUCH").Tables[0].Rows);
         }
     }
 }
