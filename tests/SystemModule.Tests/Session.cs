@@ -38,6 +38,18 @@ namespace SystemModule.Tests
             return row;
         }
 
+        /// <summary>The one row of the table, or of the rows selected.</summary>
+        public static DataRow One(DataTable table)
+        {
+            return One(table.Select());
+        }
+
+        public static DataRow One(DataRow[] rows)
+        {
+            Xunit.Assert.Single(rows);
+            return rows[0];
+        }
+
         public static DataTable Query(string sql)
         {
             IDBConnection db = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
