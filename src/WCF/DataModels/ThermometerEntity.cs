@@ -7,7 +7,7 @@ namespace Brisalin.IBOSS.PRD.WCF.DataModels
     /// </summary>
     public class ThermometerEntity
     {
-        public int ThermometerID { get; set; }
+        public int? ThermometerID { get; set; }
 
         public string BuildingNo { get; set; }
 
@@ -21,7 +21,7 @@ namespace Brisalin.IBOSS.PRD.WCF.DataModels
 
         public string Remarks { get; set; }
 
-        public int ValueFlag { get; set; }
+        public int? ValueFlag { get; set; }
 
         public string SelectUserId { get; set; }
 
