@@ -23,7 +23,7 @@ namespace SystemModule.Tests
             Session.SignIn("admin", Session.AdminPassword);
             Assert.NotEqual(key, Session.Scalar("select sessionkey from tp_mst_userlogin where userid = 1"));
 
-            Assert.Equal("SYS", SystemModuleLogic.GetAccountInfo(false).Tables[0].Rows[0]["accountcode"]);
+            Assert.Single(SystemModuleLogic.GetAccountInfo(false).Tables[0].Select("accountcode = 'SYS'"));
             Assert.Empty(SystemModuleLogic.GetAccountInfo(true).Tables[0].Select("accountcode = 'SYS'"));
             Assert.NotEmpty(SystemModuleLogic.GetAllAccountInfo().Tables[0].Select("accountcode = 'SYS'"));
             Assert.False(string.IsNullOrEmpty(SystemModuleLogic.GetServerPath()));
