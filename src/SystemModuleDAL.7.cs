@@ -129,7 +129,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                                                                         new OracleParameter(":RptSProcedureID", OracleDbType.Int32, row["RptSProcedureID"], ParameterDirection.Input)
                                                                     };
 
-                                iResult = oracleTrConn.ExecuteNonQuery(sbSql.ToString(),odpmRptSProcedure);
+                                iResult += oracleTrConn.ExecuteNonQuery(sbSql.ToString(),odpmRptSProcedure);
                             }
                             else if (row.RowState == DataRowState.Deleted)
                             {
@@ -197,7 +197,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                                                                         new OracleParameter(":RptTProcedureID", OracleDbType.Int32, row["RptTProcedureID"], ParameterDirection.Input)
                                                                     };
 
-                                iResult = oracleTrConn.ExecuteNonQuery(sbSql.ToString(), odpmRptSProcedure);
+                                iResult += oracleTrConn.ExecuteNonQuery(sbSql.ToString(), odpmRptSProcedure);
                             }
                             else if (row.RowState == DataRowState.Deleted)
                             {
