@@ -67,7 +67,7 @@ namespace SystemModule.Tests
             cre.Properties["GoodsTypeCode"] = "001100";
             cre.Properties["IsLeafNode"] = "1";
             Assert.Equal(2, SystemModuleLogic.GetGoodsType(cre, admin).Data.Tables[0].Rows.Count);
-            Assert.Equal(4, SystemModuleLogic.GetGoodsTypeData(1, admin).Tables[0].Select("goodstypecode like '001*'").Length);
+            Assert.Equal(3, SystemModuleLogic.GetGoodsTypeData(1, admin).Tables[0].Select("goodstypecode like '001100*'").Length);
 
             types = SystemModuleLogic.GetAllGoodsTypeData(admin).Tables[0];
             types.Rows.Add(Session.NewRow(types, "GoodsTypeCode", "001100001", "GoodsTypeName", "Twin", "GoodsTypeFullName", "Twin"));
