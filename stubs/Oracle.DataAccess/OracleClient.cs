@@ -73,7 +73,7 @@ namespace Oracle.DataAccess.Client
         public void Dispose() { Close(); Npgsql.Dispose(); }
     }
 
-    public sealed class OracleTransaction : IDisposable
+    public sealed class OracleTransaction
     {
         private readonly OracleConnection connection;
         private NpgsqlTransaction transaction;
@@ -84,7 +84,6 @@ namespace Oracle.DataAccess.Client
         }
         public void Commit() { transaction?.Commit(); End(); }
         public void Rollback() { transaction?.Rollback(); End(); }
-        public void Dispose() => End();
         private void End() { if (connection.Current == transaction) connection.Current = null; transaction = null; }
     }
 
@@ -183,11 +182,10 @@ namespace Oracle.DataAccess.Client
         }
     }
 
-    public sealed class OracleDataAdapter : IDisposable
+    public sealed class OracleDataAdapter
     {
         private readonly OracleCommand command;
         public OracleDataAdapter(OracleCommand selectCommand) { command = selectCommand; }
         public int Fill(DataSet dataSet) { command.Fill(dataSet); return 0; }
-        public void Dispose() { }
     }
 }
