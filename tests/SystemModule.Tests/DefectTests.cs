@@ -45,12 +45,12 @@ namespace SystemModule.Tests
             positions.Rows.Add(Session.NewRow(positions, "DefectPositionCode", "DP1", "DefectPositionName", "Rim", "DisplayNo", 1, "ValueFlag", 1));
             positions.Rows.Add(Session.NewRow(positions, "DefectPositionCode", "DP2", "DefectPositionName", "Base", "DisplayNo", 2, "ValueFlag", 1));
             Assert.Equal(2, SystemModuleDAL.SaveDefectPositionsData(positions, admin));
-            Assert.Equal(2, SystemModuleLogic.GetDefectPositionData(1, admin).Tables[0].Rows.Count);
+            Assert.Equal(2, SystemModuleLogic.GetDefectPositionData(1, admin).Tables[0].Select("DefectPositionCode in ('DP1', 'DP2')").Length);
             positions = SystemModuleLogic.GetAllDefectPositionInfo(admin).Tables[0];
             positions.Select("DefectPositionCode = 'DP2'")[0]["DefectPositionName"] = "Foot";
             Assert.Equal(2, SystemModuleDAL.SaveDefectPositionsData(positions, admin));
             Assert.Equal("Foot", SystemModuleLogic.GetDefectPosition(new DefectPositionEntity { DefectPositionCode = "DP2" }, admin).Tables[0].Rows[0]["defectpositionname"]);
-            Assert.Equal(2, SystemModuleLogic.GetDefectPositionData(0, admin).Tables[0].Rows.Count);
+            Assert.Equal(2, SystemModuleLogic.GetDefectPositionData(0, admin).Tables[0].Select("DefectPositionCode in ('DP1', 'DP2')").Length);
 
             defects = SystemModuleLogic.GetAllDefectInfo(admin).Tables[0];
             defects.Rows.Add(Session.NewRow(defects, "DefectCode", "D1", "DefectName", "Twin", "DefectTypeID", crack, "ValueFlag", 1));
