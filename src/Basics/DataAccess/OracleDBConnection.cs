@@ -34,12 +34,7 @@ namespace Brisalin.IBOSS.PRD.Basics.DataAccess
 
         public DataSet GetSqlResultToDs(string sql, IDataParameter[] parameters = null)
         {
-            return Run(sql, parameters, CommandType.Text, command =>
-            {
-                DataSet dataSet = new DataSet();
-                new OracleDataAdapter(command).Fill(dataSet);
-                return dataSet;
-            });
+            return Fill(sql, parameters, CommandType.Text);
         }
 
         public DataTable GetSqlResultToDt(string sql, IDataParameter[] parameters)
@@ -68,7 +63,12 @@ namespace Brisalin.IBOSS.PRD.Basics.DataAccess
 
         public DataSet ExecStoredProcedure(string procedureName, IDataParameter[] parameters)
         {
-            return Run(procedureName, parameters, CommandType.StoredProcedure, command =>
+            return Fill(procedureName, parameters, CommandType.StoredProcedure);
+        }
+
+        private DataSet Fill(string text, IDataParameter[] parameters, CommandType commandType)
+        {
+            return Run(text, parameters, commandType, command =>
             {
                 DataSet dataSet = new DataSet();
                 new OracleDataAdapter(command).Fill(dataSet);

@@ -1,3 +1,4 @@
+using System;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -13,13 +14,7 @@ namespace Brisalin.IBOSS.PRD.Basics.Library
         /// </summary>
         public static string GetMD5String(string text)
         {
-            byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes(text ?? string.Empty));
-            StringBuilder sb = new StringBuilder();
-            foreach (byte b in hash)
-            {
-                sb.Append(b.ToString("X2"));
-            }
-            return sb.ToString();
+            return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(text ?? string.Empty)));
         }
     }
 }
