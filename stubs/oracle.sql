@@ -10,7 +10,8 @@ ALTER EXTENSION orafce DROP FUNCTION oracle.decode(anyelement, anyelement, text,
 DROP FUNCTION oracle.decode(anyelement, anyelement, text, text);
 CREATE FUNCTION decode(expr anycompatible, search anycompatible, result text, otherwise text) RETURNS text
 LANGUAGE sql IMMUTABLE AS $$ SELECT CASE WHEN expr IS NOT DISTINCT FROM search THEN result ELSE otherwise END $$;
-CREATE FUNCTION decode(expr text, search text, result integer, otherwise integer) RETURNS integer
+-- With a number first result, Oracle's decode gives a NUMBER.
+CREATE FUNCTION decode(expr text, search text, result integer, otherwise numeric) RETURNS numeric
 LANGUAGE sql IMMUTABLE AS $$ SELECT CASE WHEN expr IS NOT DISTINCT FROM search THEN result ELSE otherwise END $$;
 CREATE FUNCTION to_char(value text) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT value $$;
 

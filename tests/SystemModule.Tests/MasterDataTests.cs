@@ -13,12 +13,12 @@ namespace SystemModule.Tests
         {
             SUserInfo admin = Session.Admin();
             DataTable kilns = SystemModuleLogic.GetAllKilntInfo(admin).Tables[0];
-            kilns.Rows.Add(Session.NewRow(kilns, "KilnCode", "K1", "KilnName", "Tunnel", "KilnType", 1, "InOutMinTimeIinterval", 30, "ValueFlag", 1));
+            kilns.Rows.Add(Session.NewRow(kilns, "KilnCode", "K1", "KilnName", "Tunnel", "KilnType", 1, "InOutMinTimeIinterval", 12.5, "ValueFlag", 1));
             kilns.Rows.Add(Session.NewRow(kilns, "KilnCode", "K2", "KilnName", "Shuttle", "KilnType", 2, "ValueFlag", 0));
             Assert.Equal(2, SystemModuleDAL.SaveKilnData(admin, kilns));
 
             kilns = SystemModuleLogic.GetAllKilntInfo(admin).Tables[0];
-            Assert.Equal(30m, kilns.Select("KilnCode = 'K1'")[0]["InOutMinTimeIinterval"]);
+            Assert.Equal(12.5m, kilns.Select("KilnCode = 'K1'")[0]["InOutMinTimeIinterval"]);
             Assert.Equal(0m, kilns.Select("KilnCode = 'K2'")[0]["InOutMinTimeIinterval"]);
             Assert.Equal("K1", Session.One(SystemModuleLogic.GetKilnData(admin, 0).Tables[0].Select("KilnCode in ('K1', 'K2')"))["KilnCode"]);
             Assert.Equal(2, SystemModuleLogic.GetKilnData(admin, 1).Tables[0].Select("KilnCode in ('K1', 'K2')").Length);
