@@ -242,13 +242,12 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                     (Select Count(*) as Counts from TP_MST_GOODSTYPE
                     WHERE GoodsTypeCode like :pGoodsTypeCodeLike || '%' 
                     and GoodsTypeCode != :pGoodsTypeCode
-                    Union
+                    Union All
                     Select Count(*) as Counts from TP_MST_GOODS
-                    WHERE GOODSTYPEID = :pGoodsTypeID)";
+                    WHERE GOODSTYPEID IN (Select GoodsTypeID from TP_MST_GOODSTYPE WHERE GoodsTypeCode = :pGoodsTypeCode))";
                 OracleParameter[] parameters = {
                                              new OracleParameter(":pGoodsTypeCodeLike", OracleDbType.NVarchar2, GoodsTypeCode, ParameterDirection.Input),
-                                             new OracleParameter(":pGoodsTypeCode", OracleDbType.NVarchar2, GoodsTypeCode, ParameterDirection.Input),
-                                             new OracleParameter(":pGoodsTypeID", OracleDbType.NVarchar2, GoodsTypeCode, ParameterDirection.Input)
+                                             new OracleParameter(":pGoodsTypeCode", OracleDbType.NVarchar2, GoodsTypeCode, ParameterDirection.Input)
                                             };
 
                 dBConnection.Open();

@@ -50,12 +50,16 @@ namespace SystemModule.Tests
         public void TheGoodsTypeTreeIsBuiltRenamedAndCounted()
         {
             SUserInfo admin = Session.Admin();
-            NewGoodsType(admin, "001100", "Basins");
+            int basins = NewGoodsType(admin, "001100", "Basins");
             NewGoodsType(admin, "001100001", "Wall basins");
             NewGoodsType(admin, "001100002", "Pedestal basins");
             DataTable types = SystemModuleLogic.GetAllGoodsTypeData(admin).Tables[0];
             Assert.Equal(0, types.Select("GoodsTypeCode = '001100'")[0]["IsLeafNode"]);
             Assert.Equal(2, SystemModuleLogic.CheckGoodsTypeToUpdate("001100"));
+            int logo = NewLogo(admin, "TL1", "Basin brand");
+            NewGoods(admin, "G110", basins, logo);
+            NewGoods(admin, "G111", basins, logo);
+            Assert.Equal(4, SystemModuleLogic.CheckGoodsTypeToUpdate("001100"));
 
             types.Select("GoodsTypeCode = '001100'")[0]["GoodsTypeName"] = "Sinks";
             Assert.Equal(2, SystemModuleDAL.SaveGoodsTypeData(types, admin));
