@@ -378,7 +378,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                             {
                                     new OracleParameter(":GMouldTypeCode",drow["GMouldTypeCode"].ToString()),
 									new OracleParameter(":GMouldTypeName",drow["GMouldTypeName"].ToString()),
-									new OracleParameter(":CanManyTimes",(drow["CanManyTimes"].ToString()=="True" ? "1" : drow["CanManyTimes"].ToString()=="False" ? "0" : drow["CanManyTimes"].ToString() == "" ? "0" : "1")),
+									new OracleParameter(":CanManyTimes",(drow["CanManyTimes"].ToString()=="True" ? "1" : drow["CanManyTimes"].ToString()=="False" ? "0" : drow["CanManyTimes"].ToString())),
 									new OracleParameter(":Remarks",drow["Remarks"].ToString()),
 									new OracleParameter(":AccountID",sUserInfo.AccountID),
 									new OracleParameter(":ValueFlag",drow["ValueFlag"].ToString()),

@@ -144,7 +144,9 @@ namespace SystemModule.Tests
             types = SystemModuleLogic.GetGMouldTypeData(1, admin).Tables[0];
             types.Select("GMouldTypeCode = 'M2'")[0]["GMouldTypeName"] = "High-pressure resin";
             Assert.Equal(2, SystemModuleDAL.SavetGMouldTypeData(types, admin));
-            Assert.Equal("High-pressure resin", SystemModuleLogic.GetGMouldType(admin).Tables[0].Select("gmouldtypecode = 'M2'")[0]["gmouldtypename"]);
+            DataRow m2 = SystemModuleLogic.GetGMouldType(admin).Tables[0].Select("gmouldtypecode = 'M2'")[0];
+            Assert.Equal("High-pressure resin", m2["gmouldtypename"]);
+            Assert.Equal("0", m2["canmanytimes"].ToString());
             Assert.Equal(2, SystemModuleLogic.GetGMouldType(new Brisalin.IBOSS.PRD.WCF.DataModels.ClientRequestEntity(), admin).Data.Tables[0].Rows.Count);
             types = SystemModuleLogic.GetAllGMouldTypeInfo(admin).Tables[0];
             types.Rows.Add(Session.NewRow(types, "GMouldTypeCode", "M1", "GMouldTypeName", "Twin", "ValueFlag", 1));
