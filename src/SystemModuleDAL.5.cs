@@ -42,7 +42,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 
                 DataSet ds = null;
 
-               for (int i = 0; i < userRightData.Tables.Count - 2; i++)
+               for (int i = 0; i < userRightData.Tables.Count - 1; i++)
                {
                     foreach (DataRow dr in userRightData.Tables[i].Rows)
                     {

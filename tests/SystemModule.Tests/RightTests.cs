@@ -72,24 +72,27 @@ namespace SystemModule.Tests
             SUserInfo admin = Session.Admin();
             int user = NewUser(admin, "r701");
             int dept = int.Parse(Session.Scalar("select organizationid from tp_mst_organization where organizationname = 'Dept r701'"));
+            ProductionTests.NewLine(admin, "RL7");
 
             DataSet ranges = SystemModuleLogic.GetUserRightData(user, admin);
             Assert.Equal(14, ranges.Tables.Count);
             ranges.Tables["ViewOrg"].Select("PurviewID = " + dept)[0]["RightFlag"] = 1;
             ranges.Tables["ViewOrg"].Select("PurviewID = 1")[0]["RightFlag"] = 1;
             ranges.Tables[2].Select("PurviewID = " + user)[0]["RightFlag"] = 1;
-            Assert.Equal(3, SystemModuleDAL.SaveUserRight(ranges, user, admin));
+            ranges.Tables["CancelProcedure"].Select("ProcedureCode = 'RL7-1'")[0]["RightFlag"] = 1;
+            Assert.Equal(4, SystemModuleDAL.SaveUserRight(ranges, user, admin));
 
             Assert.Equal(2, SystemModuleLogic.GetUserPurview(1, user).Tables[0].Rows.Count);
             Assert.Equal(user, SystemModuleLogic.GetUserPurview(3, user).Tables[0].Rows[0]["purviewid"]);
             Assert.Equal(2, SystemModuleLogic.GetUserRightData(user, admin).Tables["ViewOrg"].Select("RightFlag = 1").Length);
-            Assert.Equal(3, SystemModuleLogic.GetFunctionUserPurviewList(admin).Tables[0].Select("UserCode = 'r701'").Length);
+            Assert.Equal(4, SystemModuleLogic.GetFunctionUserPurviewList(admin).Tables[0].Select("UserCode = 'r701'").Length);
 
             ranges = SystemModuleLogic.GetUserRightData(user, admin);
             ranges.Tables["ViewOrg"].Select("PurviewID = 1")[0]["RightFlag"] = 0;
             SystemModuleDAL.SaveUserRight(ranges, user, admin);
             Assert.Equal(dept, SystemModuleLogic.GetUserPurview(1, user).Tables[0].Rows[0]["purviewid"]);
             Assert.Single(SystemModuleLogic.GetUserPurview(1, user).Tables[0].Rows);
+            Assert.Single(SystemModuleLogic.GetUserPurview(13, user).Tables[0].Rows);
 
             DataTable list = SystemModuleLogic.GetFunctionUserPurviewList(admin).Tables[0];
             list.AcceptChanges();
