@@ -5,7 +5,7 @@
 
 -- Sign-in and session refresh. out_LoginStatus: 0 signed in; 1 no such account; 2 no such user or a
 -- wrong password; 3 the user is locked (as many wrong passwords in a row as the account's setting
--- S_LGN_0001 allows, five where it is not set, lock it).
+-- S_LGN_0001 allows, five where it is not set, lock it; the count starts again at the lock).
 CREATE PROCEDURE PRO_SYS_DoLogin(in_AccountCode varchar, in_UserCode varchar, in_UserPassword varchar, in_MAC varchar,
     in_SessionKey varchar, in_ComputerName varchar, in_IP varchar, in_LoginType varchar,
     OUT out_LoginStatus integer, OUT out_UserOrganization refcursor, OUT out_Navigation refcursor,
@@ -28,7 +28,7 @@ BEGIN
         out_LoginStatus := 2;
         INSERT INTO tp_mst_userlogin (userid, loginfailcount) VALUES (v_user.userid, 1)
             ON CONFLICT (userid) DO UPDATE SET loginfailcount = tp_mst_userlogin.loginfailcount + 1;
-        UPDATE tp_mst_userlogin SET islocked = 1, locktime = localtimestamp(0)
+        UPDATE tp_mst_userlogin SET islocked = 1, locktime = localtimestamp(0), loginfailcount = 0
          WHERE userid = v_user.userid
            AND loginfailcount >= coalesce((SELECT settingvalue::integer FROM tp_mst_systemsetting
                                             WHERE accountid = v_accountid AND settingcode = 'S_LGN_0001'), 5);

@@ -93,6 +93,7 @@ namespace SystemModule.Tests
             Assert.Empty(Session.SignIn("u401", password).Tables[0].Rows);
 
             Assert.Equal(1, SystemModuleDAL.UnlockUserStatus(user, admin));
+            Session.SignIn("u401", "wrong");
             Assert.Single(Session.SignIn("u401", password).Tables[0].Rows);
         }
 
