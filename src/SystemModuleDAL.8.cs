@@ -113,11 +113,11 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                     }
                     else if (dataRow.RowState == DataRowState.Modified) //修改 update
                     {
-                        // LogoCode is not part of this update, so an edited code is checked for
-                        // duplicates above but is never stored.
-                        string strSql = @"UPDATE TP_MST_Logo SET  LogoName = :LogoName, Remarks = :Remarks, AccountID = :AccountID, ValueFlag = :ValueFlag, UpdateUserID = :UpdateUserID, UpdateTime = :UpdateTime, isdefault = :isdefault, TagCode = :TagCode, displayno = :displayno WHERE LogoID = :LogoID";
+                        // An edited LogoCode has passed the duplicate check above and is stored here.
+                        string strSql = @"UPDATE TP_MST_Logo SET  LogoCode = :LogoCode, LogoName = :LogoName, Remarks = :Remarks, AccountID = :AccountID, ValueFlag = :ValueFlag, UpdateUserID = :UpdateUserID, UpdateTime = :UpdateTime, isdefault = :isdefault, TagCode = :TagCode, displayno = :displayno WHERE LogoID = :LogoID";
                         OracleParameter[] inputParam = new OracleParameter[] 
 						{
+							new OracleParameter(":LogoCode",dataRow["LogoCode"].ToString()),
 							new OracleParameter(":LogoName",dataRow["LogoName"].ToString()),
 							new OracleParameter(":Remarks",dataRow["Remarks"].ToString()),
                             new OracleParameter(":AccountID",  sUserInfo.AccountID),

@@ -87,9 +87,10 @@ namespace SystemModule.Tests
             DataTable logos = SystemModuleLogic.GetAllLogoInfo(admin).Tables[0];
             logos.Select("LogoID = " + second)[0]["LogoName"] = "Brand 2";
             logos.Select("LogoID = " + second)[0]["isdefault"] = 1;
+            logos.Select("LogoID = " + second)[0]["LogoCode"] = "LG2B";
             SystemModuleDAL.SaveLogoData(logos, admin);
             DataTable active = SystemModuleLogic.GetLogoInfo(admin).Tables[0];
-            Assert.Equal("Brand 2[LG2]", active.Rows[0]["LogoNameCode"]);
+            Assert.Equal("Brand 2[LG2B]", active.Rows[0]["LogoNameCode"]);
             Assert.Equal("TLG2", SystemModuleLogic.GetAllLogoInfo(admin).Tables[0].Select("LogoID = " + second)[0]["TagCode"]);
 
             logos = SystemModuleLogic.GetAllLogoInfo(admin).Tables[0];
