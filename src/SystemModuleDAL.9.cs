@@ -541,7 +541,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                     editParameters = new OracleParameter[]{
                         new OracleParameter(":PTID",OracleDbType.Int32,tecDepEntity.PTID,ParameterDirection.Input),
                     };
-                    eff1 = dba.ExecuteNonQuery(strsql.ToString(), editParameters);
+                    dba.ExecuteNonQuery(strsql.ToString(), editParameters);
 
 
                     // Row states are ignored here as well. Each row is inserted as new with a
@@ -573,9 +573,10 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 }
                 // An empty settings table leaves eff2 at 0 and rolls the whole save back, header
                 // included. A header update that matches no PTID does the same through eff1. In
-                // both cases no exception is raised; the rollback is silent.
+                // both cases no exception is raised, and the method returns 0.
                 if (eff1 == 0 || eff2 == 0)
                 {
+                    eff1 = 0;
                     dba.Rollback();
                     dba.Disconnect();
                 }
@@ -601,8 +602,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
             {
                 if (dba.ConnState == ConnectionState.Open) dba.Disconnect();
             }
-            // The method returns eff1 even when the rollback above has run, so callers cannot tell
-            // a rolled-back save from a committed one by this value alone.
+            // The method returns the header row count: 1 when committed, 0 when rolled back.
             return eff1;
         }
         #endregion

@@ -100,13 +100,15 @@ namespace SystemModule.Tests
             DataSet transferSetting = new DataSet();
             transferSetting.Tables.Add(settings);
             TecDepEntity transfer = new TecDepEntity { Name = "Cast to kiln", LineID = line, DisplayNo = 1, GroutingDateBegin = new DateTime(2026, 1, 1), Remarks = "first", ValueFlag = 1, TransferSetting = transferSetting };
+            Assert.Equal(0, SystemModuleDAL.SaveTransfer(new TecDepEntity { Name = "No steps", LineID = line, TransferSetting = new DataSet { Tables = { settings.Clone() } } }, admin));
             Assert.Equal(1, SystemModuleDAL.SaveTransfer(transfer, admin));
 
             DataRow found = Session.One(SystemModuleLogic.GetTransfer(new TecDepEntity { Name = "kiln", LineIDS = line.ToString(), ValueFlag = 2 }, admin).Tables[0]);
             Assert.Equal("Line TR1", found["productionlinename"]);
             transfer.PTID = (int)found["ptid"];
             transfer.Remarks = "edited";
-            SystemModuleDAL.SaveTransfer(transfer, admin);
+            Session.Scalar("delete from tp_mst_rpt_transfersetting where ptid = " + transfer.PTID);
+            Assert.Equal(1, SystemModuleDAL.SaveTransfer(transfer, admin));
             Assert.Equal("edited", Session.One(SystemModuleLogic.GetTransfer(new TecDepEntity { Remarks = "edit", ValueFlag = 1 }, admin).Tables[0])["remarks"]);
             DataRow info = Session.One(SystemModuleLogic.GetTransferInfo(transfer.PTID, admin).Tables[0]);
             Assert.Equal("Fire", info["procedurename"]);
