@@ -126,7 +126,8 @@ namespace SystemModule.Tests
             Assert.Equal(2, SystemModuleLogic.GetWorker(admin).Tables[0].Select("usercode like 'w90*'").Length);
 
             Assert.Equal(ServiceResultStatus.Success, SystemModuleLogic.SetWorkerGroup(Group(0, "Team A", w1, w2), admin).Status);
-            SystemModuleLogic.SetWorkerGroup(Group(0, "Team B", w2), admin);
+            SystemModuleLogic.SetWorkerGroup(Group(0, "Team B", w2), new SUserInfo { AccountID = admin.AccountID, UserID = w1 });
+            Assert.Equal(w1.ToString(), Session.Scalar("select d.createuserid from tp_mst_workergroupdetail d join tp_mst_workergroup g on g.workergroupid = d.workergroupid where g.workergroupname = 'Team B'"));
             ServiceResultEntity found = SystemModuleLogic.GetWorkerGroupList(Search("Team A", null), admin);
             int teamA = (int)Session.One(found.Data.Tables[0])["workergroupid"];
             Assert.Equal(2, found.Data.Tables[1].Rows.Count);
