@@ -455,7 +455,8 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
             catch
             {
                 // On an error with an open connection, the work is rolled back and no exception
-                // reaches the caller. The caller only sees the returned count.
+                // reaches the caller. The caller sees 0, as for any save that is rolled back.
+                i = 0;
                 if (db.ConnState == ConnectionState.Open)
                 {
                     db.Rollback();

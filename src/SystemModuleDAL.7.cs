@@ -60,9 +60,9 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                                                 new OracleParameter(":RptProcedureName", OracleDbType.NVarchar2, rptProcedureEntity.RptProcedureName, ParameterDirection.Input),
                                                 new OracleParameter(":RptProcedureType", OracleDbType.NVarchar2, rptProcedureEntity.RptProcedureTpye, ParameterDirection.Input),
                                                 new OracleParameter(":UpdateUserID", OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
+                                                new OracleParameter(":displayno", OracleDbType.Int32, rptProcedureEntity.DisplayNo,ParameterDirection.Input),
                                                 new OracleParameter(":RptProcedureID", OracleDbType.Int32, rptProcedureEntity.RptProcedureID, ParameterDirection.Input),
-                                                new OracleParameter(":OPTimeStamp", OracleDbType.TimeStamp, rptProcedureEntity.OPTimeStamp, ParameterDirection.Input),
-                                                new OracleParameter(":displayno", OracleDbType.Int32, rptProcedureEntity.DisplayNo,ParameterDirection.Input)
+                                                new OracleParameter(":OPTimeStamp", OracleDbType.TimeStamp, rptProcedureEntity.OPTimeStamp, ParameterDirection.Input)
                                             };
 
                 iResult = oracleTrConn.ExecuteNonQuery(sbSql.ToString(),odpmSql);
@@ -324,8 +324,8 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
             }
             catch (Exception ex)
             {
-                // On failure the transaction is rolled back and the method returns the count
-                // reached so far instead of rethrowing.
+                // On failure the transaction is rolled back and the method returns 0 instead of
+                // rethrowing.
                 if (oracleTrConn.ConnState == ConnectionState.Open)
                 {
                     oracleTrConn.Rollback();
@@ -333,7 +333,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 }
                 result.Exception = ex;
                 result.Status = ServiceResultStatus.Exception;
-                return iResult;
+                return 0;
             }
             finally
             {

@@ -53,6 +53,7 @@ namespace SystemModule.Tests
             lists.Tables.Add(targets);
             lists.Tables[1].ImportRow(procedures.Rows[1]);
             RptProcedureEntity report = new RptProcedureEntity { RptProcedureCode = "R1", RptProcedureName = "Daily output", RptProcedureTpye = "1", DisplayNo = 1 };
+            Assert.Equal(0, SystemModuleDAL.AddRptProcedure(report, new DataSet { Tables = { procedures.Copy() } }, admin));
             Assert.Equal(4, SystemModuleDAL.AddRptProcedure(report, lists, admin));
 
             DataRow header = Session.One(SystemModuleLogic.GetRptProcedureModule(new RptProcedureEntity { RptProcedureCode = "R1" }, admin).Tables[0]);
