@@ -130,7 +130,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 dBConnection.Open();
 
                 //系统功能项信息
-                string sqlFunctionstring = "SELECT 0 Choose,FunctionCode, Functionlevel ,FunctionName,FullName,FunctionFlag,FunctionButtonFlag,0 LicensesNumber,0 UseLincenseNumber FROM TP_SYS_Function where valueflag='1'  ";
+                string sqlFunctionstring = "SELECT 0 Choose,FunctionCode, Functionlevel ,FunctionName,FullName,FunctionFlag,FunctionButtonFlag,0 LicensesNumber,0 UseLincenseNumber FROM TP_SYS_Function where valueflag='1' and functionprogram='2' ";
                 DataTable dtFunction = dBConnection.GetSqlResultToDt(sqlFunctionstring, null);
 
                 //用户已有的功能项信息

@@ -29,6 +29,7 @@ namespace SystemModule.Tests
             rights.Tables[0].Select("FunctionCode = 'F0101'")[0]["Choose"] = "1";
             rights.Tables[0].Select("FunctionCode = 'F0102'")[0]["Choose"] = "1";
             DataSet two = SystemModuleLogic.GetUserFunctionRightTwoInfo(user, admin);
+            Assert.Equal(2, two.Tables[0].Rows.Count);
             two.Tables[0].Select("FunctionCode = 'P0101'")[0]["Choose"] = "1";
             Assert.Equal(3, SystemModuleDAL.SaveUserFunctionTwoRight(rights, user, 0, admin, two).OperationStatus);
 
