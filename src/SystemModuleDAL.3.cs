@@ -527,20 +527,21 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// </summary>
         /// <param name="thermometerEntity">温度计信息</param>
         /// <param name="userInfo">用户信息</param>
-        /// <returns>1：保存成功</returns>
+        /// <returns>1：保存成功；0：数据已被他人修改</returns>
         public static int UpdateThermometerEntity(ThermometerEntity thermometerEntity, SUserInfo userInfo)
         {
             IDBTransaction dbTrans = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
-                // The only value this method returns is 1. Failures surface as exceptions.
+                // Returns the updated row count: 1, or 0 when the row changed since it was read.
+                // Failures surface as exceptions.
                 int ret = 1;
                 dbTrans.Connect();
                 StringBuilder sbSql = new StringBuilder();
 
                 // OPTimeStamp in the WHERE clause means the row is updated only if it has not
-                // changed since it was read. When the stamp differs, zero rows are affected and no
-                // exception is raised here.
+                // changed since it was read. When the stamp differs, zero rows are affected, no
+                // exception is raised here and 0 is returned.
                 sbSql.Append(@"Update TP_MST_Thermometer
                                Set BuildingNo=:BuildingNo,
                                    FloorNo=:FloorNo,
@@ -567,7 +568,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                     new OracleParameter(":ThermometerID",OracleDbType.Int32,thermometerEntity.ThermometerID,ParameterDirection.Input),
                     new OracleParameter(":OPTimeStamp",OracleDbType.TimeStamp,thermometerEntity.OPTimeStamp,ParameterDirection.Input)
                 };
-                dbTrans.ExecuteNonQuery(sbSql.ToString(), param);
+                ret = dbTrans.ExecuteNonQuery(sbSql.ToString(), param);
 
                 dbTrans.Commit();
                 dbTrans.Disconnect();

@@ -163,9 +163,9 @@ namespace SystemModule.Tests
                 ThermometerID = (int)t2["ThermometerID"], OPTimeStamp = (DateTime)t2["OPTimeStamp"], BuildingNo = "B2", FloorNo = "3",
                 LocationCode = "L2", ThermometerCode = "T2", ManagerName = "Al", Remarks = "west", ValueFlag = 1
             };
-            SystemModuleDAL.UpdateThermometerEntity(fresh, admin);
+            Assert.Equal(1, SystemModuleDAL.UpdateThermometerEntity(fresh, admin));
             fresh.FloorNo = "9";
-            SystemModuleDAL.UpdateThermometerEntity(fresh, admin);
+            Assert.Equal(0, SystemModuleDAL.UpdateThermometerEntity(fresh, admin));
             Assert.Equal("3", Session.One(SystemModuleLogic.GetThermometer(new ThermometerEntity { ThermometerID = fresh.ThermometerID }, admin).Tables[0])["FloorNo"]);
         }
 
