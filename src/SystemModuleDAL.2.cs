@@ -33,7 +33,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 int isRepear = 2;
                 pIDBTrans.Connect();              
                 // Every uniqueness check runs before any write, so a duplicate code leaves the
-                // database untouched. The check only compares against stored rows, not against
+                // database untouched. The check compares against stored rows and against the
                 // other rows in the same table.
                 foreach (DataRow drow in datatPostData.Rows)
                 {
@@ -47,7 +47,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                                     new OracleParameter(":PostCode",drow["PostCode"].ToString()),
                             };
                         string strRepetition = pIDBTrans.GetSqlResultToStr(strSql, param);
-                        if (!NO_REPEAT.ToString().Equals(strRepetition))
+                        if (!NO_REPEAT.ToString().Equals(strRepetition) || IsRepeatedInBatch(datatPostData, drow, "PostCode"))
                         {
                             isRepear = 1;
                             break;
@@ -184,7 +184,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         string strRepetition = pIDBTrans.GetSqlResultToStr(strSql, param);
                         // Any result other than the string "0" stops the scan at the first
                         // duplicate.
-                        if (!NO_REPEAT.ToString().Equals(strRepetition))
+                        if (!NO_REPEAT.ToString().Equals(strRepetition) || IsRepeatedInBatch(dataDefectData, drow, "DefectCode"))
                         {
                             isRepear = 1;
                             break;
@@ -319,7 +319,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                                     new OracleParameter(":GMouldTypeCode",drow["GMouldTypeCode"].ToString()),
                             };
                         string strRepetition = pIDBTrans.GetSqlResultToStr(strSql, param);
-                        if (!NO_REPEAT.ToString().Equals(strRepetition))
+                        if (!NO_REPEAT.ToString().Equals(strRepetition) || IsRepeatedInBatch(datatGMouldTypeData, drow, "GMouldTypeCode"))
                         {
                             isRepear = 1;
                             break;

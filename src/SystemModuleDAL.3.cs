@@ -52,7 +52,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         string productcode = dbTrans.GetSqlResultToStr(sqlProductTypeCodeCount, parmProductTypeCodeCount);
                         // The count comes back as text, so anything other than "0" is taken as an
                         // existing code in this account.
-                        if (productcode != "0")
+                        if (productcode != "0" || IsRepeatedInBatch(dataDefectPositionData, item, "DefectPositionCode"))
                         {
                             ret = 1;
                             break;
@@ -218,7 +218,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                             new OracleParameter(":goodstypecode",item["goodstypecode"].ToString())
                         };
                         string productcode = dbTrans.GetSqlResultToStr(sqlProductTypeCodeCount, parmProductTypeCodeCount);
-                        if (productcode != "0")
+                        if (productcode != "0" || IsRepeatedInBatch(dataGoodsTypeData, item, "goodstypecode"))
                         {
                             ret = 1;
                             break;

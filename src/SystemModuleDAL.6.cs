@@ -49,7 +49,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                             };
                         string i = db.GetSqlResultToStr(strSearch,
                                                                         paraSearch);
-                        if (i != "0")
+                        if (i != "0" || IsRepeatedInBatch(accountData, dr, "AccountCode"))
                         {
                             rUUID = 1;
                             // The first duplicate ends the check; later rows are not examined, and

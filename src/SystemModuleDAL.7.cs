@@ -453,7 +453,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         // COUNT(*) comes back as a string, so the comparison is made against the
                         // text "0". Any other value is treated as a duplicate, and -1 is returned
                         // to the caller.
-                        if (!(0.ToString().Equals(userCount)))
+                        if (!(0.ToString().Equals(userCount)) || IsRepeatedInBatch(dataDefectData, row, "DefectTypeName"))
                         {
                             iResult = -1;
                             break;

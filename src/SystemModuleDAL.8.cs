@@ -49,7 +49,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         string intRecordsCount = dbTransaction.GetSqlResultToStr(strSql, inputParam);
                         // The count comes back as text, so it is compared with the string "0". Any
                         // other value, including a count of 2 or more, is treated as a duplicate.
-                        if (!(0.ToString().Equals(intRecordsCount)))
+                        if (!(0.ToString().Equals(intRecordsCount)) || IsRepeatedInBatch(datatLogoData, dataRow, "LogoCode"))
                         {
                             returnCode = 1;  // 1、验证没通过数据库中已经存在的此字段值;
                             break;
@@ -205,7 +205,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         string intRecordsCount = dbTransaction.GetSqlResultToStr(strSql, inputParam);
                         // The count comes back as text, and any value other than "0" means the
                         // code is already taken.
-                        if (!(0.ToString().Equals(intRecordsCount)))
+                        if (!(0.ToString().Equals(intRecordsCount)) || IsRepeatedInBatch(dataDefectFineData, dataRow, "DefectFineCode"))
                         {
                             returnCode = 1;  // 1、验证没通过数据库中已经存在的此字段值;
                             break;
@@ -351,7 +351,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         string intRecordsCount = dbTransaction.GetSqlResultToStr(strSql, inputParam);
                         // The count comes back as text, and any value other than "0" means the
                         // number is already taken.
-                        if (!(0.ToString().Equals(intRecordsCount)))
+                        if (!(0.ToString().Equals(intRecordsCount)) || IsRepeatedInBatch(dataDefectDeduction, dataRow, "DefectDeductionNum"))
                         {
                             returnCode = 1;  // 1、验证没通过数据库中已经存在的此字段值;
                             break;

@@ -21,6 +21,15 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
     public partial class SystemModuleDAL
     {
         /// <summary>
+        /// Whether another row of the table, deleted rows aside, holds the row's value in the
+        /// column, so that two new rows of one batch cannot both pass a check on stored rows.
+        /// </summary>
+        internal static bool IsRepeatedInBatch(DataTable table, DataRow row, string column)
+        {
+            return Array.FindAll(table.Select(), r => r[column].ToString() == row[column].ToString()).Length > 1;
+        }
+
+        /// <summary>
         /// 电芯缺陷配置(组件缺陷配置)表
         /// </summary>
         /// <param name="dataDefectData">电芯过程检验缺陷配置(组件过程检验缺陷配置)</param>
@@ -59,8 +68,9 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                     if (rows.RowState == DataRowState.Added)
                     {
                         // New rows have no DefectID yet, so any existing row with the same code in
-                        // the same account counts as a clash. The check is scoped to the account,
-                        // so the same code may exist under another account.
+                        // the same account, or another row of this table, counts as a clash. The
+                        // check is scoped to the account, so the same code may exist under another
+                        // account.
                         string selectSql = "SELECT Count(*) FROM tp_mst_semicheckdefect WHERE AccountID = :AccountID and DefectCode =:DefectCode ";
                         IDataParameter[] parameters =
                         {
@@ -70,7 +80,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         string scount = dba.GetSqlResultToStr(selectSql, parameters);
                         // Count(*) comes back as text, so any non-zero count, such as "1" or "2",
                         // marks a duplicate.
-                        if (scount != "0")
+                        if (scount != "0" || IsRepeatedInBatch(dataDefectData, rows, "DefectCode"))
                         {
                             skeyIndex = 1;//说明:标识重复
                             // The scan stops at the first clash, so the caller learns that a
@@ -222,7 +232,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                             new OracleParameter(":DefectPositionCode", rows["DefectPositionCode"].ToString())
                         };
                         string scount = dba.GetSqlResultToStr(selectSql, parameters);
-                        if (scount != "0")
+                        if (scount != "0" || IsRepeatedInBatch(dataDefectData, rows, "DefectPositionCode"))
                         {
                             skeyIndex = 1;//说明:标识重复
                             break;

@@ -50,8 +50,8 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 {
                     if (row.RowState == DataRowState.Added)
                     {
-                        // A new code must not exist anywhere for this account. The check compares
-                        // against the database only, not against other new rows in the same table.
+                        // A new code must not exist anywhere for this account, nor in another row
+                        // of the same table.
                         strSQL = "SELECT Count(*) FROM TP_MST_Kiln WHERE AccountID = :AccountID and KilnCode =:KilnCode ";
                         paramSearch = new OracleParameter[]
                         {
@@ -61,7 +61,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         string result = dbTransaction.GetSqlResultToStr(strSQL, paramSearch);
                         // Count(*) comes back as a string, so any result other than "0" means the
                         // code is already taken.
-                        if (0.ToString() != result)
+                        if (0.ToString() != result || IsRepeatedInBatch(datatKilnData, row, "KilnCode"))
                         {
                             iRes = 1;
                             // The first conflict stops the scan; the caller gets 1 whichever row
@@ -227,7 +227,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                             new OracleParameter(":KilnCarCode", row["KilnCarCode"].ToString())
                         };
                         string result = dbTransaction.GetSqlResultToStr(strSQL, paramSearch);
-                        if (0.ToString() != result)
+                        if (0.ToString() != result || IsRepeatedInBatch(datatKilnCarData, row, "KilnCarCode"))
                         {
                             iRes = 1;
                             break;
@@ -565,7 +565,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                             new OracleParameter(":JobsCode", row["JobsCode"].ToString())
                         };
                         string result = dbTransaction.GetSqlResultToStr(strSQL, paramSearch);
-                        if (0.ToString() != result)
+                        if (0.ToString() != result || IsRepeatedInBatch(datatJobsData, row, "JobsCode"))
                         {
                             iRes = 1;
                             break;

@@ -280,7 +280,7 @@ VALUES
 
                         // Count(*) comes back as text, so any result other than the string "0"
                         // means the name is taken in this account and the whole save stops.
-                        if (!(0.ToString().Equals(count)))
+                        if (!(0.ToString().Equals(count)) || SystemModuleDAL.IsRepeatedInBatch(cre.Data.Tables[0], item, "PrinterName"))
                         {
                             db.Rollback();
                             db.Disconnect();
@@ -488,7 +488,7 @@ VALUES
 
                         // Count(*) comes back as text, so any result other than the string "0"
                         // means the PLC name is taken in this account.
-                        if (!(0.ToString().Equals(count)))
+                        if (!(0.ToString().Equals(count)) || SystemModuleDAL.IsRepeatedInBatch(cre.Data.Tables[0], item, "PLCName"))
                         {
                             db.Rollback();
                             db.Disconnect();

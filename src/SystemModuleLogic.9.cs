@@ -43,8 +43,8 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                     if (dr.RowState == DataRowState.Added)
                     {
                         // An added row clashes with any existing supplier of the same name in this
-                        // account, including ones added earlier in this same loop only if already
-                        // in the table, since nothing is written until the second loop.
+                        // account, and with another row of the same name in this table, since
+                        // nothing is written until the second loop.
                         strSql = @"SELECT Count(*) FROM TP_MST_MouldMaterialSuppliers WHERE AccountID = :AccountID and SupplierName =:SupplierName ";
                         param = new OracleParameter[]
                         {
@@ -55,7 +55,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         // GetSqlResultToStr returns the count as text; anything other than "0"
                         // means the name is already taken and the whole save is abandoned before
                         // any write.
-                        if (!"0".Equals(result))
+                        if (!"0".Equals(result) || SystemModuleDAL.IsRepeatedInBatch(cre.Data.Tables[0], dr, "SupplierName"))
                         {
                             tran.Rollback();
                             tran.Disconnect();

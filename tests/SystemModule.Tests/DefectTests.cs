@@ -126,6 +126,11 @@ namespace SystemModule.Tests
 
             defects.Rows.Add(Session.NewRow(defects, "DefectCode", "SD1", "DefectName", "Twin", "ValueFlag", 1));
             Assert.Equal(1, SystemModuleDAL.SaveSemicheckDefect(defects, admin));
+            defects = SystemModuleLogic.GetAllSemicheckDefect(admin).Tables[0];
+            defects.Rows.Add(Session.NewRow(defects, "DefectCode", "SD3", "DefectName", "Crack", "ValueFlag", 1));
+            defects.Rows.Add(Session.NewRow(defects, "DefectCode", "SD3", "DefectName", "Twin", "ValueFlag", 1));
+            Assert.Equal(1, SystemModuleDAL.SaveSemicheckDefect(defects, admin));
+            Assert.Equal(2, SystemModuleLogic.GetAllSemicheckDefect(admin).Tables[0].Rows.Count);
             positions.Rows.Add(Session.NewRow(positions, "DefectPositionCode", "SP2", "DefectPositionName", "Twin", "ValueFlag", 1));
             Assert.Equal(1, SystemModuleDAL.SaveScdefectPosition(positions, admin));
         }
