@@ -126,7 +126,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
             IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
-                if (ScrapReasonData == null || ScrapReasonData.Rows.Count < 0)
+                if (ScrapReasonData == null || ScrapReasonData.Rows.Count <= 0)
                 {
                     sre.Result = ResultCode.UnSavedDataOrWrongData;
                     return sre;

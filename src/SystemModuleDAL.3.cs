@@ -29,7 +29,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
             try
             {
 
-                if (dataDefectPositionData == null || dataDefectPositionData.Rows.Count < 0)
+                if (dataDefectPositionData == null || dataDefectPositionData.Rows.Count <= 0)
                 {
                     return 3;
                 }
@@ -196,7 +196,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
             IDBTransaction dbTrans = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
-                if (dataGoodsTypeData == null || dataGoodsTypeData.Rows.Count < 0)
+                if (dataGoodsTypeData == null || dataGoodsTypeData.Rows.Count <= 0)
                 {
                     return 3;
                 }

@@ -28,7 +28,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
             IDBTransaction db = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
-                if (accountData == null || accountData.Rows.Count < 0)
+                if (accountData == null || accountData.Rows.Count <= 0)
                 {
                     return 3;
                 }

@@ -428,8 +428,8 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
             IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
-                // A null table returns 0 without opening a connection.
-                if (dataDefectData == null || dataDefectData.Rows.Count < 0)
+                // A null or empty table returns 0 without opening a connection.
+                if (dataDefectData == null || dataDefectData.Rows.Count <= 0)
                 {
                     return 0;
                 }

@@ -22,7 +22,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
             IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
-                if (datatLogoData == null || datatLogoData.Rows.Count < 0)
+                if (datatLogoData == null || datatLogoData.Rows.Count <= 0)
                 {
                     return 3;     // 3、没有要更新的数据;
                 }
@@ -180,7 +180,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
             IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
-                if (dataDefectFineData == null || dataDefectFineData.Rows.Count < 0)
+                if (dataDefectFineData == null || dataDefectFineData.Rows.Count <= 0)
                 {
                     return 3;     // 3、没有要更新的数据;
                 }
@@ -326,7 +326,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
             IDBTransaction dbTransaction = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             try
             {
-                if (dataDefectDeduction == null || dataDefectDeduction.Rows.Count < 0)
+                if (dataDefectDeduction == null || dataDefectDeduction.Rows.Count <= 0)
                 {
                     return 3;     // 3、没有要更新的数据;
                 }

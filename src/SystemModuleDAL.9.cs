@@ -44,11 +44,11 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 
             try
             {
-                // A null table returns 3 before any connection is opened, so the rollback and
-                // disconnect logic in the catch and finally blocks has nothing to release. Return
+                // A null or empty table returns 3 before any connection is opened, so the rollback
+                // and disconnect logic in the catch and finally blocks has nothing to release. Return
                 // codes: 1 means a duplicate code was found, 2 means the save succeeded, 3 means
                 // no input.
-                if (dataDefectData == null || dataDefectData.Rows.Count < 0)
+                if (dataDefectData == null || dataDefectData.Rows.Count <= 0)
                 {
                     return 3;//无5操作
                 }
@@ -211,7 +211,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 
             try
             {
-                if (dataDefectData == null || dataDefectData.Rows.Count < 0)
+                if (dataDefectData == null || dataDefectData.Rows.Count <= 0)
                 {
                     return 3;//无5操作
                 }
@@ -350,7 +350,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
 
             try
             {
-                if (datatData == null || datatData.Rows.Count < 0)
+                if (datatData == null || datatData.Rows.Count <= 0)
                 {
                     return 3;//无5操作
                 }

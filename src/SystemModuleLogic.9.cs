@@ -386,17 +386,19 @@ end;";
             {
                 conn.Open();
                 string strSql;
-                // Checks whether another layout already uses the same goods type; both null counts
-                // as a match, and when layoutid is given that layout itself is excluded so editing
-                // keeps its own type.
+                // Checks whether another layout of the account already uses the same goods type;
+                // both null counts as a match, and when layoutid is given that layout itself is
+                // excluded so editing keeps its own type.
                 strSql = @"SELECT t.layoutid
   FROM tp_mst_MouldLableprintlayout t
  WHERE  ((:goodstypeid is null and t.goodstypeid is null) or (t.goodstypeid = :goodstypeid))
-   AND (:layoutid is null or :layoutid <> t.layoutid)";
+   AND (:layoutid is null or :layoutid <> t.layoutid)
+   AND t.accountid = :accountid";
 
                 List<OracleParameter> param = new List<OracleParameter>();
                 param.Add(new OracleParameter(":goodstypeid", OracleDbType.Int32, cre.Properties["GoodsTypeID"], ParameterDirection.Input));
                 param.Add(new OracleParameter(":layoutid", OracleDbType.Int32, cre.Properties["layoutid"], ParameterDirection.Input));
+                param.Add(new OracleParameter(":accountid", OracleDbType.Int32, sUserInfo.AccountID, ParameterDirection.Input));
                 DataTable dtMouldLablePrintLayoutList = conn.GetSqlResultToDt(strSql, param.ToArray());
 
                 ServiceResultEntity result = new ServiceResultEntity();
