@@ -38,7 +38,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 // The ID is taken from the sequence before the insert so that the same value can
                 // be used for the product row, its brand-code rows and its image rows within this
                 // transaction.
-                int num = System.Convert.ToInt32(iDBTransaction.GetSqlResultToStr(stringBuilder.ToString(), null));
+                int goodsID = System.Convert.ToInt32(iDBTransaction.GetSqlResultToStr(stringBuilder.ToString(), null));
                 stringBuilder.Clear();
                 stringBuilder.Append(" INSERT INTO TP_MST_GOODS");
                 stringBuilder.Append("(GoodsID,GoodsCode,GoodsName,GoodsSpecification,GoodsModel,GoodsTypeID,");
@@ -55,9 +55,9 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 stringBuilder.Append(" :MouldWeight, :MouldCost,:ScrapSumFlag,:SEATCOVERCODE,");
                 stringBuilder.Append(" :WaterLabelCode, :StandardGroutingNum, :MouldMaterialCode, :MouldOutputCount,:logoid,");
                 stringBuilder.Append(" :Remarks, :AccountID, :ValueFlag, :CreateUserID, :UpdateUserID)");
-                Oracle.DataAccess.Client.OracleParameter[] array = new Oracle.DataAccess.Client.OracleParameter[]
+                Oracle.DataAccess.Client.OracleParameter[] parameters = new Oracle.DataAccess.Client.OracleParameter[]
                 {
-                    new Oracle.DataAccess.Client.OracleParameter(":GoodsId", num),
+                    new Oracle.DataAccess.Client.OracleParameter(":GoodsId", goodsID),
                     new Oracle.DataAccess.Client.OracleParameter(":GoodsCode", goodsEntity.GoodsCode),
                     new Oracle.DataAccess.Client.OracleParameter(":GoodsName", goodsEntity.GoodsName),
                     new Oracle.DataAccess.Client.OracleParameter(":GoodsSpecification", goodsEntity.GoodsSpecification),
@@ -98,13 +98,13 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 };
                 // The result starts with the product insert count, normally 1. The later steps add
                 // their own counts to it.
-                result = iDBTransaction.ExecuteNonQuery(stringBuilder.ToString(), array);
+                result = iDBTransaction.ExecuteNonQuery(stringBuilder.ToString(), parameters);
                 // A new ID has no brand-code rows yet, so this delete normally affects 0 rows. It
                 // follows the same delete-then-reinsert pattern as updateGoods.
                 string cmdText = "delete from TP_MST_GoodsLogoSAP where goodsid = :goodsid";
                 result += iDBTransaction.ExecuteNonQuery(cmdText, new Oracle.DataAccess.Client.OracleParameter[]
                 {
-                    new Oracle.DataAccess.Client.OracleParameter(":goodsid", num)
+                    new Oracle.DataAccess.Client.OracleParameter(":goodsid", goodsID)
                 });
                 // One brand-code row is written per SAPInfo row. The product's own GoodsCode is
                 // copied into each one.
@@ -112,55 +112,55 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 foreach (System.Data.DataRow dataRow in goodsEntity.SAPInfo.Rows) {
                     // Appending "" turns a DBNull or null cell into a string, so the blank check
                     // below covers missing cells as well as empty ones.
-                    string text = dataRow["MATERIALCODE"] + "";
-                    string text2 = dataRow["MATERIALREMARK"] + "";
+                    string materialCode = dataRow["MATERIALCODE"] + "";
+                    string materialRemark = dataRow["MATERIALREMARK"] + "";
                     // Rows whose material code is blank or only whitespace are skipped. Because
                     // every existing row was deleted first, clearing a code in the grid removes
                     // that brand's row.
-                    if (!string.IsNullOrWhiteSpace(text)) {
-                        if (string.IsNullOrEmpty(text2)) {
+                    if (!string.IsNullOrWhiteSpace(materialCode)) {
+                        if (string.IsNullOrEmpty(materialRemark)) {
                             // An empty remark is stored as a single space. Oracle treats an empty
                             // string as NULL, so this keeps a non-null value in MATERIALREMARK.
-                            text2 = " ";
+                            materialRemark = " ";
                         }
-                        array = new Oracle.DataAccess.Client.OracleParameter[]
+                        parameters = new Oracle.DataAccess.Client.OracleParameter[]
                         {
-                            new Oracle.DataAccess.Client.OracleParameter(":GOODSID", num),
+                            new Oracle.DataAccess.Client.OracleParameter(":GOODSID", goodsID),
                             new Oracle.DataAccess.Client.OracleParameter(":LOGOID", dataRow["LOGOID"]),
                             new Oracle.DataAccess.Client.OracleParameter(":GOODSCODE", goodsEntity.GoodsCode),
-                            new Oracle.DataAccess.Client.OracleParameter(":MATERIALCODE", text),
-                            new Oracle.DataAccess.Client.OracleParameter(":MATERIALREMARK", text2),
+                            new Oracle.DataAccess.Client.OracleParameter(":MATERIALCODE", materialCode),
+                            new Oracle.DataAccess.Client.OracleParameter(":MATERIALREMARK", materialRemark),
                             new Oracle.DataAccess.Client.OracleParameter(":CREATEUSERID", sUserInfo.UserID),
                             new Oracle.DataAccess.Client.OracleParameter(":WaterLabelCode", dataRow["WaterLabelCode"])
                         };
-                        result += iDBTransaction.ExecuteNonQuery(cmdText, array);
+                        result += iDBTransaction.ExecuteNonQuery(cmdText, parameters);
                     }
                 }
                 // Every image in the list is inserted as a new row, and each one gets its own
                 // sequence ID. An empty list inserts no images.
-                foreach (Brisalin.IBOSS.PRD.WCF.DataModels.GoodsImageEntity current in imgList) {
+                foreach (Brisalin.IBOSS.PRD.WCF.DataModels.GoodsImageEntity goodsImage in imgList) {
                     stringBuilder.Clear();
                     stringBuilder.Append("select SEQ_MST_GoodsImage_ID.nextval from dual");
-                    int value = System.Convert.ToInt32(iDBTransaction.GetSqlResultToStr(stringBuilder.ToString(), null));
+                    int goodsImageID = System.Convert.ToInt32(iDBTransaction.GetSqlResultToStr(stringBuilder.ToString(), null));
                     stringBuilder.Clear();
                     stringBuilder.Append("Insert into TP_MST_GoodsImage");
                     stringBuilder.Append("(GoodsImageID,GoodsID,Thumbnail,Image,AccountID,ValueFlag,");
                     stringBuilder.Append("CreateUserID,UpdateUserID)");
                     stringBuilder.Append(" VALUES(:GoodsImageID,:GoodsID,:Thumbnail,:Image,:AccountID,:ValueFlag,");
                     stringBuilder.Append(":CreateUserID,:UpdateUserID)");
-                    Oracle.DataAccess.Client.OracleParameter[] array2 = new Oracle.DataAccess.Client.OracleParameter[]
+                    Oracle.DataAccess.Client.OracleParameter[] imageParameters = new Oracle.DataAccess.Client.OracleParameter[]
                     {
-                        new Oracle.DataAccess.Client.OracleParameter(":GoodsImageID", Oracle.DataAccess.Client.OracleDbType.Int32, value, System.Data.ParameterDirection.Input),
-                        new Oracle.DataAccess.Client.OracleParameter(":GoodsID", Oracle.DataAccess.Client.OracleDbType.Int32, num, System.Data.ParameterDirection.Input),
-                        new Oracle.DataAccess.Client.OracleParameter(":Thumbnail", Oracle.DataAccess.Client.OracleDbType.Blob, current.Thumbnail, System.Data.ParameterDirection.Input),
-                        new Oracle.DataAccess.Client.OracleParameter(":Image", Oracle.DataAccess.Client.OracleDbType.Blob, current.Image, System.Data.ParameterDirection.Input),
+                        new Oracle.DataAccess.Client.OracleParameter(":GoodsImageID", Oracle.DataAccess.Client.OracleDbType.Int32, goodsImageID, System.Data.ParameterDirection.Input),
+                        new Oracle.DataAccess.Client.OracleParameter(":GoodsID", Oracle.DataAccess.Client.OracleDbType.Int32, goodsID, System.Data.ParameterDirection.Input),
+                        new Oracle.DataAccess.Client.OracleParameter(":Thumbnail", Oracle.DataAccess.Client.OracleDbType.Blob, goodsImage.Thumbnail, System.Data.ParameterDirection.Input),
+                        new Oracle.DataAccess.Client.OracleParameter(":Image", Oracle.DataAccess.Client.OracleDbType.Blob, goodsImage.Image, System.Data.ParameterDirection.Input),
                         new Oracle.DataAccess.Client.OracleParameter(":AccountID", Oracle.DataAccess.Client.OracleDbType.Int32, sUserInfo.AccountID, System.Data.ParameterDirection.Input),
-                        new Oracle.DataAccess.Client.OracleParameter(":ValueFlag", Oracle.DataAccess.Client.OracleDbType.Int32, current.ValueFlag, System.Data.ParameterDirection.Input),
+                        new Oracle.DataAccess.Client.OracleParameter(":ValueFlag", Oracle.DataAccess.Client.OracleDbType.Int32, goodsImage.ValueFlag, System.Data.ParameterDirection.Input),
                         new Oracle.DataAccess.Client.OracleParameter(":CreateUserID", Oracle.DataAccess.Client.OracleDbType.Int32, sUserInfo.UserID, System.Data.ParameterDirection.Input),
                         new Oracle.DataAccess.Client.OracleParameter(":UpdateUserID", Oracle.DataAccess.Client.OracleDbType.Int32, sUserInfo.UserID, System.Data.ParameterDirection.Input)
                     };
                     // The image insert count is not added to the result.
-                    int imageCount = iDBTransaction.ExecuteNonQuery(stringBuilder.ToString(), array2);
+                    iDBTransaction.ExecuteNonQuery(stringBuilder.ToString(), imageParameters);
                 }
                 // The commit happens only after all three groups of writes have succeeded. Any
                 // failure before this point goes to the rollback below.
@@ -184,7 +184,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
         /// and inserted.
         /// </summary>
         public static int updateGoods(Brisalin.IBOSS.PRD.Service.DataModels.SUserInfo sUserInfo, Brisalin.IBOSS.PRD.WCF.DataModels.GoodsEntity goodsEntity, System.Collections.Generic.List<Brisalin.IBOSS.PRD.WCF.DataModels.GoodsImageEntity> imgList, System.Collections.Generic.List<Brisalin.IBOSS.PRD.WCF.DataModels.GoodsAttachmentEntity> attList) {
-            int num = 0;
+            int result = 0;
             Brisalin.IBOSS.PRD.Basics.DataAccess.IDBTransaction iDBTransaction = Brisalin.IBOSS.PRD.Basics.DataAccess.ClsDbFactory.CreateDBTransaction(Brisalin.IBOSS.PRD.Basics.DataAccess.DataBaseType.Oracle, Brisalin.IBOSS.PRD.Basics.DataAccess.DataManager.ConnectionString);
             // The same defaults as in AddGoods are applied, so a product keeps the same stored
             // values whether it was added or updated.
@@ -222,7 +222,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 // after the caller read it, the stored timestamp differs, no row matches, and the
                 // update affects 0 rows.
                 stringBuilder.Append(" where GoodsID=:GoodsID and OPTimeStamp=:OPTimeStamp");
-                Oracle.DataAccess.Client.OracleParameter[] array = new Oracle.DataAccess.Client.OracleParameter[]
+                Oracle.DataAccess.Client.OracleParameter[] parameters = new Oracle.DataAccess.Client.OracleParameter[]
                 {
                     new Oracle.DataAccess.Client.OracleParameter(":GoodsName", goodsEntity.GoodsName),
                     new Oracle.DataAccess.Client.OracleParameter(":GoodsSpecification", goodsEntity.GoodsSpecification),
@@ -262,11 +262,11 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                     new Oracle.DataAccess.Client.OracleParameter(":OPTimeStamp", Oracle.DataAccess.Client.OracleDbType.TimeStamp, goodsEntity.OPTimeStamp, System.Data.ParameterDirection.Input),
                     new Oracle.DataAccess.Client.OracleParameter(":GoodsId", goodsEntity.GoodsID)
                 };
-                num = iDBTransaction.ExecuteNonQuery(stringBuilder.ToString(), array);
+                result = iDBTransaction.ExecuteNonQuery(stringBuilder.ToString(), parameters);
                 // Zero rows means either the GoodsID does not exist or the timestamp is stale. The
                 // catch block does not run on this path, so the transaction has to be rolled back
                 // and disconnected here before returning.
-                if (num == 0) {
+                if (result == 0) {
                     iDBTransaction.Rollback();
                     iDBTransaction.Disconnect();
                     // -500 is a sentinel for "not updated". It lets the caller tell this case
@@ -276,77 +276,75 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 // Every brand-code row for this product is removed and then rebuilt from SAPInfo.
                 // Any brand not present in SAPInfo with a non-blank code ends up with no row.
                 string cmdText = "delete from TP_MST_GoodsLogoSAP where goodsid = :goodsid";
-                num += iDBTransaction.ExecuteNonQuery(cmdText, new Oracle.DataAccess.Client.OracleParameter[]
+                result += iDBTransaction.ExecuteNonQuery(cmdText, new Oracle.DataAccess.Client.OracleParameter[]
                 {
                     new Oracle.DataAccess.Client.OracleParameter(":goodsid", goodsEntity.GoodsID)
                 });
                 cmdText = "insert into TP_MST_GOODSLOGOSAP\n  (GOODSID, LOGOID, GOODSCODE, MATERIALCODE, MATERIALREMARK, CREATEUSERID,WaterLabelCode)\nvalues\n  (:GOODSID, :LOGOID, :GOODSCODE, :MATERIALCODE, :MATERIALREMARK, :CREATEUSERID,:WaterLabelCode)";
                 foreach (System.Data.DataRow dataRow in goodsEntity.SAPInfo.Rows) {
-                    string text = dataRow["MATERIALCODE"] + "";
-                    string text2 = dataRow["MATERIALREMARK"] + "";
-                    if (!string.IsNullOrWhiteSpace(text)) {
-                        if (string.IsNullOrEmpty(text2)) {
+                    string materialCode = dataRow["MATERIALCODE"] + "";
+                    string materialRemark = dataRow["MATERIALREMARK"] + "";
+                    if (!string.IsNullOrWhiteSpace(materialCode)) {
+                        if (string.IsNullOrEmpty(materialRemark)) {
                             // An empty remark becomes a single space, for the same reason as in
                             // AddGoods.
-                            text2 = " ";
+                            materialRemark = " ";
                         }
-                        array = new Oracle.DataAccess.Client.OracleParameter[]
+                        parameters = new Oracle.DataAccess.Client.OracleParameter[]
                         {
                             new Oracle.DataAccess.Client.OracleParameter(":GOODSID", goodsEntity.GoodsID),
                             new Oracle.DataAccess.Client.OracleParameter(":LOGOID", dataRow["LOGOID"]),
                             new Oracle.DataAccess.Client.OracleParameter(":GOODSCODE", goodsEntity.GoodsCode),
-                            new Oracle.DataAccess.Client.OracleParameter(":MATERIALCODE", text),
-                            new Oracle.DataAccess.Client.OracleParameter(":MATERIALREMARK", text2),
+                            new Oracle.DataAccess.Client.OracleParameter(":MATERIALCODE", materialCode),
+                            new Oracle.DataAccess.Client.OracleParameter(":MATERIALREMARK", materialRemark),
                             new Oracle.DataAccess.Client.OracleParameter(":CREATEUSERID", sUserInfo.UserID),
                             new Oracle.DataAccess.Client.OracleParameter(":WaterLabelCode", dataRow["WaterLabelCode"])
                         };
-                        num += iDBTransaction.ExecuteNonQuery(cmdText, array);
+                        result += iDBTransaction.ExecuteNonQuery(cmdText, parameters);
                     }
                 }
-                foreach (Brisalin.IBOSS.PRD.WCF.DataModels.GoodsImageEntity current in imgList) {
+                foreach (Brisalin.IBOSS.PRD.WCF.DataModels.GoodsImageEntity goodsImage in imgList) {
                     // A GoodsImageID of 0 marks an image that has not been stored yet. Any other
                     // value refers to an existing row.
-                    if (current.GoodsImageID == 0m) {
-                        int insertCount = 0;
+                    if (goodsImage.GoodsImageID == 0m) {
                         stringBuilder.Clear();
                         stringBuilder.Append("select SEQ_MST_GoodsImage_ID.nextval from dual");
-                        int value = System.Convert.ToInt32(iDBTransaction.GetSqlResultToStr(stringBuilder.ToString(), null));
+                        int goodsImageID = System.Convert.ToInt32(iDBTransaction.GetSqlResultToStr(stringBuilder.ToString(), null));
                         stringBuilder.Clear();
                         stringBuilder.Append("Insert into TP_MST_GoodsImage");
                         stringBuilder.Append("(GoodsImageID,GoodsID,Thumbnail,Image,AccountID,ValueFlag,");
                         stringBuilder.Append("CreateUserID,UpdateUserID)");
                         stringBuilder.Append(" VALUES(:GoodsImageID,:GoodsID,:Thumbnail,:Image,:AccountID,:ValueFlag,");
                         stringBuilder.Append(":CreateUserID,:UpdateUserID)");
-                        Oracle.DataAccess.Client.OracleParameter[] array2 = new Oracle.DataAccess.Client.OracleParameter[]
+                        Oracle.DataAccess.Client.OracleParameter[] imageParameters = new Oracle.DataAccess.Client.OracleParameter[]
                         {
-                            new Oracle.DataAccess.Client.OracleParameter(":GoodsImageID", Oracle.DataAccess.Client.OracleDbType.Int32, value, System.Data.ParameterDirection.Input),
+                            new Oracle.DataAccess.Client.OracleParameter(":GoodsImageID", Oracle.DataAccess.Client.OracleDbType.Int32, goodsImageID, System.Data.ParameterDirection.Input),
                             new Oracle.DataAccess.Client.OracleParameter(":GoodsID", Oracle.DataAccess.Client.OracleDbType.Int32, goodsEntity.GoodsID, System.Data.ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":Thumbnail", Oracle.DataAccess.Client.OracleDbType.Blob, current.Thumbnail, System.Data.ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":Image", Oracle.DataAccess.Client.OracleDbType.Blob, current.Image, System.Data.ParameterDirection.Input),
+                            new Oracle.DataAccess.Client.OracleParameter(":Thumbnail", Oracle.DataAccess.Client.OracleDbType.Blob, goodsImage.Thumbnail, System.Data.ParameterDirection.Input),
+                            new Oracle.DataAccess.Client.OracleParameter(":Image", Oracle.DataAccess.Client.OracleDbType.Blob, goodsImage.Image, System.Data.ParameterDirection.Input),
                             new Oracle.DataAccess.Client.OracleParameter(":AccountID", Oracle.DataAccess.Client.OracleDbType.Int32, sUserInfo.AccountID, System.Data.ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":ValueFlag", Oracle.DataAccess.Client.OracleDbType.Int32, current.ValueFlag, System.Data.ParameterDirection.Input),
+                            new Oracle.DataAccess.Client.OracleParameter(":ValueFlag", Oracle.DataAccess.Client.OracleDbType.Int32, goodsImage.ValueFlag, System.Data.ParameterDirection.Input),
                             new Oracle.DataAccess.Client.OracleParameter(":CreateUserID", Oracle.DataAccess.Client.OracleDbType.Int32, sUserInfo.UserID, System.Data.ParameterDirection.Input),
                             new Oracle.DataAccess.Client.OracleParameter(":UpdateUserID", Oracle.DataAccess.Client.OracleDbType.Int32, sUserInfo.UserID, System.Data.ParameterDirection.Input)
                         };
-                        insertCount = iDBTransaction.ExecuteNonQuery(stringBuilder.ToString(), array2);
+                        iDBTransaction.ExecuteNonQuery(stringBuilder.ToString(), imageParameters);
                     } else {
-                        int updateCount = 0;
                         stringBuilder.Clear();
                         stringBuilder.Append(" update TP_MST_GoodsImage");
                         stringBuilder.Append(" set GoodsID=:GoodsID,AccountID=:AccountID,ValueFlag=:ValueFlag,");
                         stringBuilder.Append(" UpdateUserID=:UpdateUserID");
                         stringBuilder.Append(" where GoodsImageID=:GoodsImageID");
-                        Oracle.DataAccess.Client.OracleParameter[] array2 = new Oracle.DataAccess.Client.OracleParameter[]
+                        Oracle.DataAccess.Client.OracleParameter[] imageParameters = new Oracle.DataAccess.Client.OracleParameter[]
                         {
                             new Oracle.DataAccess.Client.OracleParameter(":GoodsID", Oracle.DataAccess.Client.OracleDbType.Int32, goodsEntity.GoodsID, System.Data.ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":AccountID", Oracle.DataAccess.Client.OracleDbType.Int32, current.AccountID, System.Data.ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":ValueFlag", Oracle.DataAccess.Client.OracleDbType.Int32, current.ValueFlag, System.Data.ParameterDirection.Input),
+                            new Oracle.DataAccess.Client.OracleParameter(":AccountID", Oracle.DataAccess.Client.OracleDbType.Int32, goodsImage.AccountID, System.Data.ParameterDirection.Input),
+                            new Oracle.DataAccess.Client.OracleParameter(":ValueFlag", Oracle.DataAccess.Client.OracleDbType.Int32, goodsImage.ValueFlag, System.Data.ParameterDirection.Input),
                             new Oracle.DataAccess.Client.OracleParameter(":UpdateUserID", Oracle.DataAccess.Client.OracleDbType.Int32, sUserInfo.UserID, System.Data.ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":GoodsImageID", Oracle.DataAccess.Client.OracleDbType.Int32, current.GoodsImageID, System.Data.ParameterDirection.Input)
+                            new Oracle.DataAccess.Client.OracleParameter(":GoodsImageID", Oracle.DataAccess.Client.OracleDbType.Int32, goodsImage.GoodsImageID, System.Data.ParameterDirection.Input)
                         };
                         // Image counts are not added to the returned total. Images missing from
                         // the list are neither deleted nor changed.
-                        updateCount = iDBTransaction.ExecuteNonQuery(stringBuilder.ToString(), array2);
+                        iDBTransaction.ExecuteNonQuery(stringBuilder.ToString(), imageParameters);
                     }
                 }
                 iDBTransaction.Commit();
@@ -358,7 +356,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 }
                 throw ex;
             }
-            return num;
+            return result;
         }
         /// <summary>
         /// Lists the product's own material code first, followed by each brand's code, for display.
