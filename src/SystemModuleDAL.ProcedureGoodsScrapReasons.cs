@@ -67,7 +67,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
  WHERE pg.goodsid IN (" + goodsIDs + ")\n"+ (cre.Properties["ProductionLineID"] == null ? "" : @"     AND pg.productionlineid = :ProductionLineID" + "\n") + (cre.Properties["ProcedureIDs"] == null ? "" : @"     AND pg.procedureid IN (" + procedureIDs + ")\n");
                 }
                  
-                int num = dbTransaction.ExecuteNonQuery(sql, parameters.ToArray()); 
+                dbTransaction.ExecuteNonQuery(sql, parameters.ToArray());
 
                 dbTransaction.Commit();
                 dbTransaction.Disconnect();
