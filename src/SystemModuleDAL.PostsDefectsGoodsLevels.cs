@@ -30,7 +30,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 // 2 is the success value returned after commit, and 1 marks a duplicate. Both
                 // paths return this variable, so changing these values changes what callers
                 // receive.
-                int isRepear = 2;
+                int returnCode = 2;
                 pIDBTrans.Connect();              
                 // Every uniqueness check runs before any write, so a duplicate code leaves the
                 // database untouched. The check compares against stored rows and against the
@@ -49,7 +49,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         string strRepetition = pIDBTrans.GetSqlResultToStr(strSql, param);
                         if (!NO_REPEAT.ToString().Equals(strRepetition) || IsRepeatedInBatch(datatPostData, drow, "PostCode"))
                         {
-                            isRepear = 1;
+                            returnCode = 1;
                             break;
                         }                        
                     }
@@ -67,19 +67,19 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         string strRepetition = pIDBTrans.GetSqlResultToStr(strSql1, param);
                         if (!NO_REPEAT.ToString().Equals(strRepetition))
                         {
-                            isRepear = 1;
+                            returnCode = 1;
                             break;
                         }
                     }
                 }
                 // 判断是否重复
-                if (isRepear == 1)
+                if (returnCode == 1)
                 {
                     // No statement has run yet. The rollback just ends the transaction before the
                     // early return.
                     pIDBTrans.Rollback();
                     pIDBTrans.Disconnect();
-                    return isRepear;
+                    return returnCode;
                 }                
                 // 修改DB的函数                
                 foreach (DataRow drow in datatPostData.Rows)
@@ -138,7 +138,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 }
                 pIDBTrans.Commit();
                 pIDBTrans.Disconnect();
-                return isRepear;
+                return returnCode;
             }
             catch (Exception ex)
             {
@@ -169,7 +169,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 {
                     return 3;
                 }
-                int isRepear = 2;
+                int returnCode = 2;
                 pIDBTrans.Connect();
                 foreach (DataRow drow in dataDefectData.Rows)
                 {
@@ -186,7 +186,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         // duplicate.
                         if (!NO_REPEAT.ToString().Equals(strRepetition) || IsRepeatedInBatch(dataDefectData, drow, "DefectCode"))
                         {
-                            isRepear = 1;
+                            returnCode = 1;
                             break;
                         }
                         
@@ -205,17 +205,17 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         string strRepetition = pIDBTrans.GetSqlResultToStr(strSql1, param);
                         if (!NO_REPEAT.ToString().Equals(strRepetition))
                         {
-                            isRepear = 1;
+                            returnCode = 1;
                             break;
                         }
                     }                    
                 }
                 // 判断是否重复
-                if (isRepear == 1)
+                if (returnCode == 1)
                 {
                     pIDBTrans.Rollback();
                     pIDBTrans.Disconnect();
-                    return isRepear;
+                    return returnCode;
                 }
                 // 修改DB的函数                
                 foreach (DataRow drow in dataDefectData.Rows)
@@ -277,7 +277,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 }
                 pIDBTrans.Commit();
                 pIDBTrans.Disconnect();
-                return isRepear;
+                return returnCode;
             }
             catch (Exception ex)
             {
@@ -306,7 +306,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 {
                     return 3;
                 }
-                int isRepear = 2;
+                int returnCode = 2;
                 pIDBTrans.Connect();              
                 foreach (DataRow drow in datatGMouldTypeData.Rows)
                 {
@@ -321,7 +321,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         string strRepetition = pIDBTrans.GetSqlResultToStr(strSql, param);
                         if (!NO_REPEAT.ToString().Equals(strRepetition) || IsRepeatedInBatch(datatGMouldTypeData, drow, "GMouldTypeCode"))
                         {
-                            isRepear = 1;
+                            returnCode = 1;
                             break;
                         }                        
                     }
@@ -339,17 +339,17 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         string strRepetition = pIDBTrans.GetSqlResultToStr(strSql1, param);
                         if (!NO_REPEAT.ToString().Equals(strRepetition))
                         {
-                            isRepear = 1;
+                            returnCode = 1;
                             break;
                         }
                     }                    
                 }
                 // 判断是否重复
-                if (isRepear == 1)
+                if (returnCode == 1)
                 {
                     pIDBTrans.Rollback();
                     pIDBTrans.Disconnect();
-                    return isRepear;
+                    return returnCode;
                 }
                 // 修改DB的函数                
                 foreach (DataRow drow in datatGMouldTypeData.Rows)
@@ -405,7 +405,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 }
                 pIDBTrans.Commit();
                 pIDBTrans.Disconnect();
-                return isRepear;
+                return returnCode;
             }
             catch (Exception ex)
             {

@@ -54,7 +54,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 }
                 // Starts at 2, the success code. Only the duplicate check below changes it, so a
                 // table with no added or modified rows still returns 2 after an empty commit.
-                int skeyIndex = 2;
+                int returnCode = 2;
 
                 // The connection opens only after the input check, so callers that pass no table
                 // never touch the database.
@@ -82,7 +82,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         // marks a duplicate.
                         if (scount != "0" || IsRepeatedInBatch(dataDefectData, rows, "DefectCode"))
                         {
-                            skeyIndex = 1;//说明:标识重复
+                            returnCode = 1;//说明:标识重复
                             // The scan stops at the first clash, so the caller learns that a
                             // duplicate exists but not which row holds it.
                             break;
@@ -102,18 +102,18 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         string scount = dba.GetSqlResultToStr(selectSql, parameters);
                         if (scount != "0")
                         {
-                            skeyIndex = 1;//有重复
+                            returnCode = 1;//有重复
                             break;
                         }
                     }
                 }
                 // Nothing has been written yet at this point, so the rollback only closes the open
                 // transaction before the duplicate code is returned.
-                if (skeyIndex == 1)
+                if (returnCode == 1)
                 {
                     dba.Rollback();
                     dba.Disconnect();
-                    return skeyIndex;
+                    return returnCode;
                 }
                 // This second pass runs only after every row has passed the check. Rows in other
                 // states, Unchanged or Detached, are skipped.
@@ -175,7 +175,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 // call.
                 dba.Commit();
                 dba.Disconnect();
-                return skeyIndex;
+                return returnCode;
             }
             catch (Exception ex)
             {
@@ -215,7 +215,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 {
                     return 3;//无5操作
                 }
-                int skeyIndex = 2;
+                int returnCode = 2;
 
                 dba.Connect();
 
@@ -234,7 +234,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         string scount = dba.GetSqlResultToStr(selectSql, parameters);
                         if (scount != "0" || IsRepeatedInBatch(dataDefectData, rows, "DefectPositionCode"))
                         {
-                            skeyIndex = 1;//说明:标识重复
+                            returnCode = 1;//说明:标识重复
                             break;
                         }
                     }
@@ -252,18 +252,18 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                         string scount = dba.GetSqlResultToStr(selectSql, parameters);
                         if (scount != "0")
                         {
-                            skeyIndex = 1;//有重复
+                            returnCode = 1;//有重复
                             break;
                         }
                     }
                 }
                 // Nothing has been written before this point; the rollback only ends the
                 // transaction before the duplicate code is returned.
-                if (skeyIndex == 1)
+                if (returnCode == 1)
                 {
                     dba.Rollback();
                     dba.Disconnect();
-                    return skeyIndex;
+                    return returnCode;
                 }
                 foreach (DataRow row in dataDefectData.Rows)
                 {
@@ -315,7 +315,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 }
                 dba.Commit();
                 dba.Disconnect();
-                return skeyIndex;
+                return returnCode;
             }
             catch (Exception ex)
             {
@@ -354,7 +354,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 {
                     return 3;//无5操作
                 }
-                int skeyIndex = 2;
+                int returnCode = 2;
 
                 dba.Connect();
 
@@ -411,7 +411,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 // all.
                 dba.Commit();
                 dba.Disconnect();
-                return skeyIndex;
+                return returnCode;
             }
             catch (Exception ex)
             {

@@ -27,9 +27,9 @@ try
 {
 // Rows are ordered by KilnCarNum first and KilnCarCode second, so cars sharing a number come out
 // sorted by code.
-string TrySql = "Select KilnCarID,KilnID,KilnCarCode,KilnCarName,MaxGoodsNum,KilnCarNum,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_KilnCar where AccountID = :AccountID  order by KilnCarNum, KilnCarCode"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
+string sql = "Select KilnCarID,KilnID,KilnCarCode,KilnCarName,MaxGoodsNum,KilnCarNum,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_KilnCar where AccountID = :AccountID  order by KilnCarNum, KilnCarCode"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
 conn.Open();
-DataSet ds = conn.GetSqlResultToDs(TrySql, pars);
+DataSet ds = conn.GetSqlResultToDs(sql, pars);
 conn.Close();
 return ds;
 }
@@ -54,9 +54,9 @@ try
 {
 // The pValue argument is not read. Goods levels are returned for the account whether their
 // ValueFlag is set or not.
-string TrySql = "select tp_mst_goodslevel.goodslevelid,tp_mst_goodslevel.goodslevelname,tp_sys_goodsleveltype.goodsleveltypename,tp_mst_goodslevel.goodsleveltypeid,tp_mst_goodslevel.issemifinishedex,tp_mst_goodslevel.sfedisplayno,tp_mst_goodslevel.isfinishedex,tp_mst_goodslevel.fedisplayno,tp_mst_goodslevel.isfinished,tp_mst_goodslevel.isscrapped,tp_mst_goodslevel.candisable,tp_mst_goodslevel.remarks,tp_mst_goodslevel.accountid,tp_mst_goodslevel.valueflag,tp_mst_goodslevel.createtime,tp_mst_goodslevel.createuserid,tp_mst_goodslevel.updatetime,tp_mst_goodslevel.updateuserid,tp_mst_goodslevel.optimestamp from tp_mst_goodslevel left join tp_sys_goodsleveltype on tp_mst_goodslevel.goodsleveltypeid = tp_sys_goodsleveltype.goodsleveltypeid where  AccountID = :AccountID"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
+string sql = "select tp_mst_goodslevel.goodslevelid,tp_mst_goodslevel.goodslevelname,tp_sys_goodsleveltype.goodsleveltypename,tp_mst_goodslevel.goodsleveltypeid,tp_mst_goodslevel.issemifinishedex,tp_mst_goodslevel.sfedisplayno,tp_mst_goodslevel.isfinishedex,tp_mst_goodslevel.fedisplayno,tp_mst_goodslevel.isfinished,tp_mst_goodslevel.isscrapped,tp_mst_goodslevel.candisable,tp_mst_goodslevel.remarks,tp_mst_goodslevel.accountid,tp_mst_goodslevel.valueflag,tp_mst_goodslevel.createtime,tp_mst_goodslevel.createuserid,tp_mst_goodslevel.updatetime,tp_mst_goodslevel.updateuserid,tp_mst_goodslevel.optimestamp from tp_mst_goodslevel left join tp_sys_goodsleveltype on tp_mst_goodslevel.goodsleveltypeid = tp_sys_goodsleveltype.goodsleveltypeid where  AccountID = :AccountID"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
 conn.Open();
-DataSet ds = conn.GetSqlResultToDs(TrySql, pars);
+DataSet ds = conn.GetSqlResultToDs(sql, pars);
 conn.Close();
 return ds;
 }
@@ -124,25 +124,25 @@ try
 IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
-string TrySql = string.Empty;
+string sql = string.Empty;
 OracleParameter[] pars = null;
 // Pvalue 1 returns every entry of the given type for the account, active or not. Pvalue 0 returns
 // only entries with ValueFlag 1.
 if (Pvalue.ToString() == 1.ToString())
 {
-TrySql = "Select DictionaryID,DictionaryType,DictionaryValue,DisplayNo,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_DataDictionary where DictionaryType = :DictionaryType and AccountID = :AccountID";
+sql = "Select DictionaryID,DictionaryType,DictionaryValue,DisplayNo,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_DataDictionary where DictionaryType = :DictionaryType and AccountID = :AccountID";
 pars = new OracleParameter[]{
 new OracleParameter(":AccountID",sUserInfo.AccountID), new OracleParameter(":DictionaryType",dictionaryType)};
 }
 else if (Pvalue.ToString() == 0.ToString())
 {
-TrySql = "Select DictionaryID,DictionaryType,DictionaryValue,DisplayNo,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_DataDictionary where valueflag = :valueflag and DictionaryType = :DictionaryType and AccountID = :AccountID";
+sql = "Select DictionaryID,DictionaryType,DictionaryValue,DisplayNo,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_DataDictionary where valueflag = :valueflag and DictionaryType = :DictionaryType and AccountID = :AccountID";
 // The ValueFlag value is bound as the string "1" rather than a number.
 pars = new OracleParameter[]{
 new OracleParameter(":valueflag", 1.ToString()), new OracleParameter(":AccountID",sUserInfo.AccountID), new OracleParameter(":DictionaryType",dictionaryType)};
 }
 conn.Open();
-DataSet ds = conn.GetSqlResultToDs(TrySql, pars);
+DataSet ds = conn.GetSqlResultToDs(sql, pars);
 conn.Close();
 return ds;
 
@@ -165,9 +165,9 @@ IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataMa
 try
 {
 // Entries are grouped by DictionaryType and then sorted by DisplayNo within each type.
-string TrySql = "Select DictionaryID,DictionaryType,DictionaryValue,DisplayNo,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_DataDictionary where AccountID = :AccountID order by DictionaryType,DisplayNo"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
+string sql = "Select DictionaryID,DictionaryType,DictionaryValue,DisplayNo,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_DataDictionary where AccountID = :AccountID order by DictionaryType,DisplayNo"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
 conn.Open();
-DataSet ds = conn.GetSqlResultToDs(TrySql, pars);
+DataSet ds = conn.GetSqlResultToDs(sql, pars);
 conn.Close();
 return ds;
 }
@@ -233,9 +233,9 @@ throw ex;
 IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
-string TrySql = "Select SettingCode,SettingName,CategoryName,SettingValue,SettingDefaultValues,AccountID,Remarks,Tooltip,EditFlag,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_SystemSetting where  AccountID = :AccountID"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
+string sql = "Select SettingCode,SettingName,CategoryName,SettingValue,SettingDefaultValues,AccountID,Remarks,Tooltip,EditFlag,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_SystemSetting where  AccountID = :AccountID"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
 conn.Open();
-DataSet ds = conn.GetSqlResultToDs(TrySql, pars);
+DataSet ds = conn.GetSqlResultToDs(sql, pars);
 conn.Close();
 return ds;
 }
@@ -255,10 +255,10 @@ IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataMa
 try
 {
 // A code that does not exist for the account gives an empty table, not an error.
-string TrySql = "Select SettingCode,SettingName,CategoryName,SettingValue,SettingDefaultValues,AccountID,Remarks,Tooltip,EditFlag,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_SystemSetting where  AccountID = :AccountID and SettingCode=:SettingCode";
+string sql = "Select SettingCode,SettingName,CategoryName,SettingValue,SettingDefaultValues,AccountID,Remarks,Tooltip,EditFlag,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_SystemSetting where  AccountID = :AccountID and SettingCode=:SettingCode";
 OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), new OracleParameter(":SettingCode",settingcode) };
 conn.Open();
-DataSet ds = conn.GetSqlResultToDs(TrySql, pars);
+DataSet ds = conn.GetSqlResultToDs(sql, pars);
 conn.Close();
 return ds;
 }
@@ -347,24 +347,24 @@ switch (settingType)
 IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
-string TrySql = string.Empty;
+string sql = string.Empty;
 OracleParameter[] pars = null;
 // pValue 1 returns every job of the account. pValue 0 returns only jobs with ValueFlag 1.
 if (pValue.ToString() == 1.ToString())
 {
 // Every row gets a constant Sel column with value 0 ahead of the table columns.
-TrySql = "Select 0 as Sel,JobsID,JobsCode,JobsName,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_Jobs where AccountID = :AccountID";
+sql = "Select 0 as Sel,JobsID,JobsCode,JobsName,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_Jobs where AccountID = :AccountID";
 pars = new OracleParameter[]{
 new OracleParameter(":AccountID",sUserInfo.AccountID)};
 }
 else if (pValue.ToString() == 0.ToString())
 {
-TrySql = "Select 0 as Sel,JobsID,JobsCode,JobsName,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_Jobs where valueflag = :valueflag and AccountID = :AccountID";
+sql = "Select 0 as Sel,JobsID,JobsCode,JobsName,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_Jobs where valueflag = :valueflag and AccountID = :AccountID";
 pars = new OracleParameter[]{
 new OracleParameter(":valueflag", 1.ToString()), new OracleParameter(":AccountID",sUserInfo.AccountID)};
 }
 conn.Open();
-DataSet ds = conn.GetSqlResultToDs(TrySql, pars);
+DataSet ds = conn.GetSqlResultToDs(sql, pars);
 conn.Close();
 return ds;
 
@@ -382,9 +382,9 @@ IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataMa
 try
 {
 // Unlike GetJobsData, this query has no Sel column and never filters by ValueFlag.
-string TrySql = "Select JobsID,JobsCode,JobsName,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_Jobs where AccountID = :AccountID"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
+string sql = "Select JobsID,JobsCode,JobsName,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_Jobs where AccountID = :AccountID"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
 conn.Open();
-DataSet ds = conn.GetSqlResultToDs(TrySql, pars);
+DataSet ds = conn.GetSqlResultToDs(sql, pars);
 conn.Close();
 return ds;
 }
@@ -402,23 +402,23 @@ throw ex;
 IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
-string TrySql = string.Empty;
+string sql = string.Empty;
 OracleParameter[] pars = null;
 // pValue 1 returns all posts of the account. pValue 0 keeps only posts with ValueFlag 1.
 if (pValue.ToString() == 1.ToString())
 {
-TrySql = "Select PostID,PostCode,PostName,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_Post where AccountID = :AccountID";
+sql = "Select PostID,PostCode,PostName,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_Post where AccountID = :AccountID";
 pars = new OracleParameter[]{
 new OracleParameter(":AccountID",sUserInfo.AccountID)};
 }
 else if (pValue.ToString() == 0.ToString())
 {
-TrySql = "Select PostID,PostCode,PostName,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_Post where valueflag = :valueflag and AccountID = :AccountID";
+sql = "Select PostID,PostCode,PostName,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_Post where valueflag = :valueflag and AccountID = :AccountID";
 pars = new OracleParameter[]{
 new OracleParameter(":valueflag", 1.ToString()), new OracleParameter(":AccountID",sUserInfo.AccountID)};
 }
 conn.Open();
-DataSet ds = conn.GetSqlResultToDs(TrySql, pars);
+DataSet ds = conn.GetSqlResultToDs(sql, pars);
 conn.Close();
 return ds;
 
@@ -435,9 +435,9 @@ public static DataSet GetAllPostInfo(DataModels.SUserInfo sUserInfo)
 IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
-string TrySql = "Select PostID,PostCode,PostName,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_Post where AccountID = :AccountID"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
+string sql = "Select PostID,PostCode,PostName,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_Post where AccountID = :AccountID"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
 conn.Open();
-DataSet ds = conn.GetSqlResultToDs(TrySql, pars);
+DataSet ds = conn.GetSqlResultToDs(sql, pars);
 conn.Close();
 return ds;
 }
@@ -455,25 +455,25 @@ throw ex;
 IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
-string TrySql = string.Empty;
+string sql = string.Empty;
 OracleParameter[] pars = null;
 // pValue 1 returns all defects of the account. pValue 0 keeps only defects with ValueFlag 1.
 if (pValue.ToString() == 1.ToString())
 {
 // The left join keeps defects that have no matching defect type, with DEFECTTYPENAME null for
 // them. Every row also gets a constant Sel column with value 0.
-TrySql = "Select 0 as Sel,TP_MST_Defect.DefectID,TP_MST_Defect.DefectCode,TP_MST_Defect.DefectName,TP_MST_Defect.Remarks,TP_MST_Defect.AccountID,TP_MST_Defect.ValueFlag,TP_MST_Defect.CreateTime,TP_MST_Defect.CreateUserID,TP_MST_Defect.UpdateTime,TP_MST_Defect.UpdateUserID,TP_MST_Defect.OPTimeStamp,TP_MST_Defect.DEFECTTYPEID,TP_MST_DEFECTTYPE.DEFECTTYPENAME from TP_MST_Defect left join TP_MST_DEFECTTYPE on TP_MST_Defect.DEFECTTYPEID=TP_MST_DEFECTTYPE.DEFECTTYPEID where TP_MST_Defect.AccountID = :AccountID";
+sql = "Select 0 as Sel,TP_MST_Defect.DefectID,TP_MST_Defect.DefectCode,TP_MST_Defect.DefectName,TP_MST_Defect.Remarks,TP_MST_Defect.AccountID,TP_MST_Defect.ValueFlag,TP_MST_Defect.CreateTime,TP_MST_Defect.CreateUserID,TP_MST_Defect.UpdateTime,TP_MST_Defect.UpdateUserID,TP_MST_Defect.OPTimeStamp,TP_MST_Defect.DEFECTTYPEID,TP_MST_DEFECTTYPE.DEFECTTYPENAME from TP_MST_Defect left join TP_MST_DEFECTTYPE on TP_MST_Defect.DEFECTTYPEID=TP_MST_DEFECTTYPE.DEFECTTYPEID where TP_MST_Defect.AccountID = :AccountID";
 pars = new OracleParameter[]{
 new OracleParameter(":AccountID",sUserInfo.AccountID)};
 }
 else if (pValue.ToString() == 0.ToString())
 {
-TrySql = "Select 0 as Sel,TP_MST_Defect.DefectID,TP_MST_Defect.DefectCode,TP_MST_Defect.DefectName,TP_MST_Defect.Remarks,TP_MST_Defect.AccountID,TP_MST_Defect.ValueFlag,TP_MST_Defect.CreateTime,TP_MST_Defect.CreateUserID,TP_MST_Defect.UpdateTime,TP_MST_Defect.UpdateUserID,TP_MST_Defect.OPTimeStamp,TP_MST_Defect.DEFECTTYPEID,TP_MST_DEFECTTYPE.DEFECTTYPENAME from TP_MST_Defect left join TP_MST_DEFECTTYPE on TP_MST_Defect.DEFECTTYPEID=TP_MST_DEFECTTYPE.DEFECTTYPEID where TP_MST_Defect.valueflag = :valueflag and TP_MST_Defect.AccountID = :AccountID";
+sql = "Select 0 as Sel,TP_MST_Defect.DefectID,TP_MST_Defect.DefectCode,TP_MST_Defect.DefectName,TP_MST_Defect.Remarks,TP_MST_Defect.AccountID,TP_MST_Defect.ValueFlag,TP_MST_Defect.CreateTime,TP_MST_Defect.CreateUserID,TP_MST_Defect.UpdateTime,TP_MST_Defect.UpdateUserID,TP_MST_Defect.OPTimeStamp,TP_MST_Defect.DEFECTTYPEID,TP_MST_DEFECTTYPE.DEFECTTYPENAME from TP_MST_Defect left join TP_MST_DEFECTTYPE on TP_MST_Defect.DEFECTTYPEID=TP_MST_DEFECTTYPE.DEFECTTYPEID where TP_MST_Defect.valueflag = :valueflag and TP_MST_Defect.AccountID = :AccountID";
 pars = new OracleParameter[]{
 new OracleParameter(":valueflag", 1.ToString()), new OracleParameter(":AccountID",sUserInfo.AccountID)};
 }
 conn.Open();
-DataSet ds = conn.GetSqlResultToDs(TrySql, pars);
+DataSet ds = conn.GetSqlResultToDs(sql, pars);
 conn.Close();
 return ds;
 
@@ -492,9 +492,9 @@ try
 {
 // This query reads TP_MST_Defect alone. It returns DefectTypeID and displayno but not the type
 // name, and it has no Sel column.
-string TrySql = "Select DefectID,DefectCode,DefectName,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp,DefectTypeID  ,displayno from TP_MST_Defect where AccountID = :AccountID"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
+string sql = "Select DefectID,DefectCode,DefectName,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp,DefectTypeID  ,displayno from TP_MST_Defect where AccountID = :AccountID"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
 conn.Open();
-DataSet ds = conn.GetSqlResultToDs(TrySql, pars);
+DataSet ds = conn.GetSqlResultToDs(sql, pars);
 conn.Close();
 return ds;
 }
@@ -513,23 +513,23 @@ throw ex;
 IDBConnection conn = ClsDbFactory.CreateDBConnection(DataBaseType.Oracle, DataManager.ConnectionString);
 try
 {
-string TrySql = string.Empty;
+string sql = string.Empty;
 OracleParameter[] pars = null;
 // pValue 1 returns every mould type of the account. pValue 0 keeps only those with ValueFlag 1.
 if (pValue.ToString() == 1.ToString())
 {
-TrySql = "Select GMouldTypeID,GMouldTypeCode,GMouldTypeName,CanManyTimes,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_GMouldType where AccountID = :AccountID";
+sql = "Select GMouldTypeID,GMouldTypeCode,GMouldTypeName,CanManyTimes,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_GMouldType where AccountID = :AccountID";
 pars = new OracleParameter[]{
 new OracleParameter(":AccountID",sUserInfo.AccountID)};
 }
 else if (pValue.ToString() == 0.ToString())
 {
-TrySql = "Select GMouldTypeID,GMouldTypeCode,GMouldTypeName,CanManyTimes,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_GMouldType where valueflag = :valueflag and AccountID = :AccountID";
+sql = "Select GMouldTypeID,GMouldTypeCode,GMouldTypeName,CanManyTimes,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_GMouldType where valueflag = :valueflag and AccountID = :AccountID";
 pars = new OracleParameter[]{
 new OracleParameter(":valueflag", 1.ToString()), new OracleParameter(":AccountID",sUserInfo.AccountID)};
 }
 conn.Open();
-DataSet ds = conn.GetSqlResultToDs(TrySql, pars);
+DataSet ds = conn.GetSqlResultToDs(sql, pars);
 conn.Close();
 return ds;
 
@@ -548,9 +548,9 @@ try
 {
 // This returns the same columns as GetGMouldTypeData with pValue 1, for the account of the given
 // user.
-string TrySql = "Select GMouldTypeID,GMouldTypeCode,GMouldTypeName,CanManyTimes,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_GMouldType where AccountID = :AccountID"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
+string sql = "Select GMouldTypeID,GMouldTypeCode,GMouldTypeName,CanManyTimes,Remarks,AccountID,ValueFlag,CreateTime,CreateUserID,UpdateTime,UpdateUserID,OPTimeStamp from TP_MST_GMouldType where AccountID = :AccountID"; OracleParameter[] pars = new OracleParameter[] { new OracleParameter(":AccountID",sUserInfo.AccountID), };
 conn.Open();
-DataSet ds = conn.GetSqlResultToDs(TrySql, pars);
+DataSet ds = conn.GetSqlResultToDs(sql, pars);
 conn.Close();
 return ds;
 }

@@ -278,7 +278,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                                     where  TS.PTID = :PTID order by  TS.DisplayNo";
 
                 dbConnection.Open();
-                DataSet dsReuslt = new DataSet();
+                DataSet dsResult = new DataSet();
 
                 var ds = dbConnection.GetSqlResultToDs(sql, lstPara.ToArray());
                 // Callers reach the tables by these names, not by position, so renaming them
@@ -286,15 +286,15 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                 ds.Tables[0].TableName = "TP_MST_RPT_Transfer";
                 // A DataTable can belong to only one DataSet, so the table is copied out of the
                 // set the query returned.
-                dsReuslt.Tables.Add(ds.Tables[0].Copy());
+                dsResult.Tables.Add(ds.Tables[0].Copy());
 
                 // The same parameter array is bound again, because both queries take only :PTID.
                 var ds1 = dbConnection.GetSqlResultToDs(sql1, lstPara.ToArray());
                 ds1.Tables[0].TableName = "TP_MST_RPT_TransferSetting";
-                dsReuslt.Tables.Add(ds1.Tables[0].Copy());
+                dsResult.Tables.Add(ds1.Tables[0].Copy());
 
                 dbConnection.Close();
-                return dsReuslt;
+                return dsResult;
             }
             catch (Exception ex)
             {

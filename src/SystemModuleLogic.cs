@@ -608,12 +608,12 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
                                     on TP_MST_UserJobs.JobsID=TP_MST_Jobs.JobsID
                                     where TP_MST_UserJobs.Userid=:UserId and TP_MST_Jobs.Accountid=:Accountid
                                     ");
-                IDataParameter[] paramters = new OracleParameter[]{
+                IDataParameter[] parameters = new OracleParameter[]{
                     new OracleParameter(":Accountid",sUserInfo.AccountID),
                     new OracleParameter(":UserId",UserID)
                 };
 
-                DataSet ds = db.GetSqlResultToDs(sql.ToString(), paramters);
+                DataSet ds = db.GetSqlResultToDs(sql.ToString(), parameters);
 
                 return ds;
             }
