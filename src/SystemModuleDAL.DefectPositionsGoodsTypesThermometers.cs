@@ -535,7 +535,7 @@ namespace Brisalin.IBOSS.PRD.Service.SystemModuleLogic
             {
                 // Returns the updated row count: 1, or 0 when the row changed since it was read.
                 // Failures surface as exceptions.
-                int ret = 1;
+                int ret;
                 dbTrans.Connect();
                 StringBuilder sbSql = new StringBuilder();
 
